@@ -1,0 +1,376 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+class FileScanner
+{
+    private Coordinates directoryCounter;
+    private Coordinates totalProgress;
+    private ScanMode mode;
+    private string currentFolder;
+    private bool completed;
+
+    internal event ErrorHandler ErrorOccurred;
+
+    internal event IntHandler FilesFound;
+
+    internal event IntHandler PercentChanged;
+
+    internal event PathHandler FileProcessed;
+
+    internal FileScanner(ScanMode mode)
+    {
+        this.mode = mode;
+    }
+
+    internal bool IsCompleted()
+    {
+        return this.completed;
+    }
+
+    private void RaiseErrorOccurred(RequestContext context)
+    {
+        if (this.ErrorOccurred != null)
+        {
+            this.ErrorOccurred(new ContextHolder(context));
+        }
+    }
+
+    private void RaisePercentChanged(int percent)
+    {
+        if (this.PercentChanged != null)
+        {
+            this.PercentChanged(percent);
+        }
+    }
+
+    private void RaiseFilesFound(int count)
+    {
+        if (this.FilesFound != null)
+        {
+            this.FilesFound(count);
+        }
+    }
+
+    private void RaiseFileProcessed(string path)
+    {
+        if (this.FileProcessed != null)
+        {
+            this.FileProcessed(path);
+        }
+    }
+
+    private void OnPackerProgress(NamedValue value)
+    {
+        this.RaiseFilesFound(value.Value);
+    }
+
+    private void ResetState()
+    {
+        this.directoryCounter = new Coordinates();
+        this.totalProgress = new Coordinates();
+        this.currentFolder = string.Empty;
+    }
+
+    /// <summary>
+    /// Run never throws: any exception is logged and leaves IsCompleted false. The bool from the
+    /// pack step is discarded, so IsCompleted is true whenever no exception escapes, even if a
+    /// folder failed.
+    /// </summary>
+    internal void Run()
+    {
+        try
+        {
+            // Counters are reset on every run, so a second Run starts its percentage from zero.
+            this.ResetState();
+            this.completed = false;
+            switch (this.mode)
+            {
+                case ScanMode.Service:
+                    this.PackServiceFolders();
+                    break;
+                case ScanMode.Extra:
+                    this.PackExtraFolders();
+                    break;
+                case ScanMode.Full:
+                    this.PackFullFolders();
+                    break;
+            }
+            this.completed = true;
+        }
+        catch (Exception e)
+        {
+            Logger.Instance().Write(ResourceStringLoader.LookupString(54622));
+            Logger.Instance().WriteException(e);
+        }
+    }
+
+    /// <summary>
+    /// Returns the denominator for the overall percentage. It sums files under every name for the
+    /// mode, and returns 0 for a mode with no name list.
+    /// </summary>
+    private int CountTotalFiles()
+    {
+        int num = 0;
+        string[] array = null;
+        switch (this.mode)
+        {
+            case ScanMode.Service:
+                array = AppResources.ServiceNames;
+                break;
+            case ScanMode.Extra:
+                array = AppResources.ExtraNames;
+                break;
+            case ScanMode.Full:
+                array = AppResources.FullNames;
+                break;
+        }
+        if (array == null)
+        {
+            return 0;
+        }
+        int i;
+        for (i = 0; i < array.Length; i++)
+        {
+            string path = Path.Combine(InstallPathResolver.ResolveInstallPath(), array[i]);
+            num += FileHelper.CountFilesRecursive(path, true);
+        }
+        return num;
+    }
+
+    private bool PackServiceFolders()
+    {
+        Coordinates progress = this.totalProgress;
+        int num = this.CountTotalFiles();
+        // Y holds the total file count. X is incremented once per file visited in CollectFiles.
+        progress.Y = num;
+        // Folders are packed in this order, and the first failure stops the rest. Failed is raised
+        // inside the pack call, and Completed is then never raised.
+        if (!this.PackFolder(ResourceStringLoader.LookupString(54652)))
+        {
+            return false;
+        }
+        if (!this.PackFolder(ResourceStringLoader.LookupString(54625)))
+        {
+            return false;
+        }
+
+        // The three sharded folders share one archive name argument.
+        if (!this.PackFolderSharded(ResourceStringLoader.LookupString(54630), ResourceStringLoader.LookupString(54630), 16, true))
+        {
+            return false;
+        }
+
+        if (!this.PackFolderSharded(ResourceStringLoader.LookupString(54637), ResourceStringLoader.LookupString(54630), 16, true))
+        {
+            return false;
+        }
+
+        if (!this.PackFolderSharded(ResourceStringLoader.LookupString(54546), ResourceStringLoader.LookupString(54630), 16, true))
+        {
+            return false;
+        }
+
+        // Success is reported through the same event as failure, carrying Completed.
+        this.RaiseErrorOccurred(RequestContext.Completed);
+        return true;
+    }
+
+    private bool PackExtraFolders()
+    {
+        Coordinates progress = this.totalProgress;
+        int num = this.CountTotalFiles();
+        progress.Y = num;
+        if (!this.PackFolder(ResourceStringLoader.LookupString(54551)))
+        {
+            return false;
+        }
+        if (!this.PackFolder(ResourceStringLoader.LookupString(54556)))
+        {
+            return false;
+        }
+
+        if (!this.PackFolderSharded(ResourceStringLoader.LookupString(54529), ResourceStringLoader.LookupString(54529), 16, true))
+        {
+            return false;
+        }
+
+        if (!this.PackFolderSharded(ResourceStringLoader.LookupString(54536), ResourceStringLoader.LookupString(54536), 16, false))
+        {
+            return false;
+        }
+
+        if (!this.PackFolder(ResourceStringLoader.LookupString(54542)))
+        {
+            return false;
+        }
+
+        this.RaiseErrorOccurred(RequestContext.Completed);
+        return true;
+    }
+
+    private bool PackFullFolders()
+    {
+        Coordinates progress = this.totalProgress;
+        int num = this.CountTotalFiles();
+        progress.Y = num;
+        if (!this.PackFolder(ResourceStringLoader.LookupString(54577)))
+        {
+            return false;
+        }
+
+        if (!this.PackFolder(ResourceStringLoader.LookupString(54582)))
+        {
+            return false;
+        }
+
+        if (!this.PackFolderSharded(ResourceStringLoader.LookupString(54587), ResourceStringLoader.LookupString(54587), 16, true))
+        {
+            return false;
+        }
+
+        if (!this.PackFolderSharded(ResourceStringLoader.LookupString(54562), ResourceStringLoader.LookupString(54562), 16, false))
+        {
+            return false;
+        }
+
+        if (!this.PackFolder(ResourceStringLoader.LookupString(54568)))
+        {
+            return false;
+        }
+
+        if (!this.PackFolder(ResourceStringLoader.LookupString(54571)))
+        {
+            return false;
+        }
+
+        this.RaiseErrorOccurred(RequestContext.Completed);
+        return true;
+    }
+
+    private bool PackFolder(string folder)
+    {
+        // A folder with no files is skipped as a success. No packer is created and no event is
+        // raised.
+        if (FileHelper.CountFilesRecursive(Path.Combine(InstallPathResolver.ResolveInstallPath(), folder), true) <= 0)
+        {
+            return true;
+        }
+        PackingSession session = new PackingSession(folder);
+        session.ProgressChanged += this.OnPackerProgress;
+        bool flag = this.ProcessFolder(folder, session);
+        if (!flag)
+        {
+            this.RaiseErrorOccurred(RequestContext.Failed);
+        }
+        session.Reset();
+        return flag;
+    }
+
+    /// <summary>
+    /// size and option are passed unchanged to ShardedPacker.
+    /// </summary>
+    private bool PackFolderSharded(string folder, string archiveName, int size, bool option)
+    {
+        if (FileHelper.CountFilesRecursive(Path.Combine(InstallPathResolver.ResolveInstallPath(), folder), true) <= 0)
+        {
+            return true;
+        }
+        ShardedPacker packer = new ShardedPacker(archiveName, size, option);
+        packer.ProgressChanged += this.OnPackerProgress;
+        bool flag = this.ProcessFolder(folder, packer);
+        if (!flag)
+        {
+            this.RaiseErrorOccurred(RequestContext.Failed);
+        }
+        packer.Reset();
+        return flag;
+    }
+
+    private bool ProcessFolder(string folder, ValidatorBase validator)
+    {
+        bool flag = false;
+        try
+        {
+            this.currentFolder = folder;
+            bool enabled = validator.IsEnabled();
+            HashSet<string> hashSet = new HashSet<string>();
+            this.CollectFiles(Path.Combine(InstallPathResolver.ResolveInstallPath(), folder), string.Empty, ref hashSet, validator);
+            // Finish is called only when the validator reports enabled or at least one file was
+            // collected. Its result is only logged and does not change the return value.
+            if (enabled || hashSet.Count > 0)
+            {
+                bool result = validator.Finish();
+                Logger.Instance().Write(string.Format(ResourceStringLoader.LookupString(54736), result));
+                // Collected files are deleted only after Finish, so sources remain if anything
+                // before this line throws.
+                FileHelper.DeleteAll(hashSet);
+            }
+            flag = true;
+        }
+        catch (Exception e2)
+        {
+            Logger.Instance().Write(string.Format(ResourceStringLoader.LookupString(54729), folder));
+            Logger.Instance().WriteException(e2);
+        }
+        return flag;
+    }
+
+    /// <summary>
+    /// Subdirectories are walked before this directory's own files, so nested files are handled
+    /// first.
+    /// </summary>
+    private void CollectFiles(string path, string relativePath, ref HashSet<string> processed, ValidatorBase validator)
+    {
+        DirectoryInfo directoryInfo = new DirectoryInfo(path);
+        this.directoryCounter.X = 0;
+        Coordinates counter = this.directoryCounter;
+        counter.Y = directoryInfo.GetFiles().Length;
+        DirectoryInfo[] directories = directoryInfo.GetDirectories();
+        int num = 0;
+        while (num < directories.Length)
+        {
+            DirectoryInfo directoryInfo2 = directories[num];
+            string childPath = Path.Combine(path, directoryInfo2.Name);
+            string childRelativePath = Path.Combine(relativePath, directoryInfo2.Name);
+            this.CollectFiles(childPath, childRelativePath, ref processed, validator);
+            num++;
+        }
+        // Full mode limits file names to AppResources.Height, and other modes to
+        // AppResources.Width.
+        int maxNameLength = (this.mode == ScanMode.Full) ? AppResources.Height : AppResources.Width;
+        FileInfo[] files = directoryInfo.GetFiles();
+        num = 0;
+        while (num < files.Length)
+        {
+            FileInfo fileInfo = files[num];
+            // Empty files are offered to Accepts but always queued for deletion, whatever it
+            // returns.
+            if (fileInfo.Length == 0L)
+            {
+                validator.Accepts(Path.Combine(relativePath, fileInfo.Name));
+                processed.Add(fileInfo.FullName);
+            }
+            else if (fileInfo.Name.Length <= maxNameLength)
+            {
+                this.RaiseFileProcessed(fileInfo.FullName);
+                if (validator.Matches(fileInfo.FullName, Path.Combine(relativePath, fileInfo.Name)))
+                {
+                    // Only files the validator matches are deleted later. The HashSet keeps each
+                    // path once.
+                    processed.Add(fileInfo.FullName);
+                }
+            }
+            Coordinates counter2 = this.directoryCounter;
+            int x = counter2.X + 1;
+            counter2.X = x;
+            Coordinates total = this.totalProgress;
+            x = total.X + 1;
+            total.X = x;
+            // Percentage is computed against the total from CountTotalFiles. For example, the 10th
+            // file of 40 reports PercentOf(10, 40).
+            this.RaisePercentChanged(MathUtil.PercentOf(this.totalProgress.X, this.totalProgress.Y));
+            num++;
+        }
+    }
+}

@@ -1,0 +1,134 @@
+using System;
+using System.Runtime.InteropServices;
+using PackingLibrary;
+
+/// <summary>
+/// 主要用于将PackingWrapper进行封装,方便上层使用
+/// </summary>
+class PackingSession : ValidatorBase
+{
+    /// <summary>
+    /// 用于通知上层当前压缩的进度.
+    /// </summary>
+    internal event FileFoundHandler ProgressChanged;
+
+    /// <summary>
+    /// Wraps one index file. Each operation first stores a resource-string description in
+    /// m_errorType, so LoadException can log which step was running when the library reported an
+    /// error.
+    /// </summary>
+    internal unsafe PackingSession(string indexPath)
+    {
+        m_indexPath = indexPath;
+        m_errorType = ResourceStringLoader.LookupString(53778);
+        m_packingWrapper = new PackingWrapper();
+        m_packingWrapper.SetReadType(ReadTypeInDll.RT_WithGzip);
+        m_packingWrapper.InitializeManager(Marshal.StringToHGlobalAnsi(InstallPathResolver.ResolveInstallPath()).ToPointer(),
+                                           Marshal.StringToHGlobalAnsi(m_indexPath).ToPointer());
+        // Both callbacks are kept in fields so the delegates stay reachable as long as this
+        // session, because the wrapper may call back at any later point.
+        m_exeuctorType = new PackingWrapper.ProgressExecutor(OnProgress);
+        m_packingWrapper.SetProgressExecutor(m_exeuctorType);
+        m_exceptionType = new PackingWrapper.ExceptionInfo(LoadException);
+        m_packingWrapper.SetExceptionProcessor(m_exceptionType);
+    }
+
+    /// <summary>
+    /// arg0 and arg1 go to MathUtil.PercentOf, and the result is reported together with this
+    /// session's index path.
+    /// </summary>
+    private void OnProgress(int arg0, int arg1)
+    {
+        if (ProgressChanged != null)
+        {
+            ProgressChanged(new NamedValue(m_indexPath, MathUtil.PercentOf(arg0, arg1)));
+        }
+    }
+
+    /// <summary>
+    /// Logs the index path and the last recorded step first, then the library's own message.
+    /// </summary>
+    private void LoadException(string obj)
+    {
+        Logger.GetInstance().Error(string.Format(ResourceStringLoader.LookupString(53789), m_indexPath, m_errorType));
+        Logger.GetInstance().Error(obj);
+    }
+
+    internal IndexKind GetIndexType()
+    {
+        m_errorType = ResourceStringLoader.LookupString(53797);
+        return (IndexKind)m_packingWrapper.GetIndexType();
+    }
+
+    /// <summary>
+    /// An index that is already Remaster returns false. Any other index returns the result of
+    /// TransformRemasterIndexType. GetIndexType overwrites m_errorType, so the transform runs under
+    /// its description.
+    /// </summary>
+    internal override bool IsEnabled()
+    {
+        m_errorType = ResourceStringLoader.LookupString(53968);
+        if (GetIndexType() == IndexKind.Remaster)
+        {
+            return false;
+        }
+        return m_packingWrapper.TransformRemasterIndexType();
+    }
+
+    internal override unsafe bool Matches(string path)
+    {
+        m_errorType = ResourceStringLoader.LookupString(53962);
+        return m_packingWrapper.AddElement(Marshal.StringToHGlobalAnsi(path).ToPointer(), true);
+    }
+
+    internal override unsafe bool Matches(string indexPath, string path)
+    {
+        m_errorType = ResourceStringLoader.LookupString(53987);
+        return m_packingWrapper.AddElement(Marshal.StringToHGlobalAnsi(indexPath).ToPointer(),
+                                           Marshal.StringToHGlobalAnsi(path).ToPointer(), true);
+    }
+
+    internal override unsafe bool Accepts(string path)
+    {
+        m_errorType = ResourceStringLoader.LookupString(53897);
+        return m_packingWrapper.RemoveFile(Marshal.StringToHGlobalAnsi(path).ToPointer());
+    }
+
+    internal override bool WriteIndex()
+    {
+        m_errorType = ResourceStringLoader.LookupString(53944);
+        //不管进程是否执行成功,都生成新的索引文件.
+        m_packingWrapper.OptimizePack();
+        return m_packingWrapper.WriteIndex();
+    }
+
+    internal override void Reset()
+    {
+        m_errorType = ResourceStringLoader.LookupString(53924);
+        m_packingWrapper.FinalizeCommander();
+    }
+
+    /// <summary>
+    /// Both paths are passed as ANSI strings. The return value is the library's success flag.
+    /// </summary>
+    internal static unsafe bool DecompressGzipToFile(string zipFilePath, string outPutFile)
+    {
+        IntPtr nptr1 = Marshal.StringToHGlobalAnsi(zipFilePath);
+        IntPtr nptr2 = Marshal.StringToHGlobalAnsi(outPutFile);
+        return PackingWrapper.DecompressByGzipToFile((sbyte*)nptr1.ToPointer(), (sbyte*)nptr2.ToPointer());
+    }
+
+    internal static unsafe bool DecompressBrotliToFile(string zipFilePath, string outPutFile)
+    {
+        IntPtr nptr1 = Marshal.StringToHGlobalAnsi(zipFilePath);
+        IntPtr nptr2 = Marshal.StringToHGlobalAnsi(outPutFile);
+        return PackingWrapper.DecompressByBrotliToFile((sbyte*)nptr1.ToPointer(), (sbyte*)nptr2.ToPointer());
+    }
+
+    private readonly string m_indexPath;
+    private string m_errorType;
+    private PackingWrapper m_packingWrapper;
+
+    private PackingWrapper.ExceptionInfo m_exceptionType;
+    private PackingWrapper.ProgressExecutor m_exeuctorType;
+}

@@ -1,0 +1,164 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Spreads entries over m_indexCount shard indexes chosen by a name checksum, with an optional
+/// extra index kept after the shards.
+/// </summary>
+class ShardedPacker : ValidatorBase
+{
+    internal event FileFoundHandler ProgressChanged;
+
+    private int m_indexCount;
+    private readonly List<SessionEntry> m_IndexList;
+
+    internal ShardedPacker(string indexPath, int indexCount, bool buildIndex)
+    {
+        m_indexCount = indexCount;
+        m_IndexList = new List<SessionEntry>(m_indexCount);
+
+        // Shards are added first so a list position equals the value from getCurrentIndex. The
+        // extra index, if built, sits at position m_indexCount.
+        for (int i = 0; i < m_indexCount; ++i)
+        {
+            CreateIndex(indexPath + string.Format(ResourceStringLoader.LookupString(54615), i));
+        }
+
+        if (buildIndex)
+        {
+            CreateIndex(indexPath);
+        }
+    }
+
+    private void CreateIndex(string index)
+    {
+        PackingSession wrapper = new PackingSession(index);
+
+        wrapper.ProgressChanged += IndexExexecutor;
+        var proxy = new SessionEntry(wrapper, false);
+
+        m_IndexList.Add(proxy);
+    }
+
+    private void IndexExexecutor(NamedValue obj)
+    {
+        if (ProgressChanged != null)
+        {
+            ProgressChanged(obj);
+        }
+    }
+
+    /// <summary>
+    /// Every session is evaluated even after one returns true, so each entry's HasChanges is set.
+    /// </summary>
+    internal override bool IsEnabled()
+    {
+        bool result = false;
+        foreach (var aux in m_IndexList)
+        {
+            aux.HasChanges = aux.Session.IsEnabled();
+            result |= aux.HasChanges;
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Sum of the character codes modulo the shard count, so character order does not matter. "ab"
+    /// is 97 + 98 = 195, which with 4 shards gives 3. An empty string maps to 0, and a count of
+    /// zero throws DivideByZeroException.
+    /// </summary>
+    private int getCurrentIndex(string path)
+    {
+        // 从最末位开始
+        int nameLength = path.Length - 1;
+        char nameLast;
+        int result = 0;
+
+        while (nameLength >= 0)
+        {
+            nameLast = path[nameLength];
+            result += nameLast;
+            nameLength--;
+        }
+
+        return result % m_indexCount;
+    }
+
+    /// <summary>
+    /// Returns the text after the last backslash. A path without one is returned whole.
+    /// </summary>
+    private string GetName(string path)
+    {
+        return path.Substring(path.LastIndexOf('\\') + 1);
+    }
+
+    internal bool HasOverflow()
+    {
+        return m_IndexList.Count > m_indexCount;
+    }
+
+    /// <summary>
+    /// 需要规范统一路径格式
+    /// </summary>
+    /// <param name="path"></param>
+    /// <returns></returns>
+    internal override bool Matches(string path)
+    {
+        // Here only the file name picks the shard.
+        int index = getCurrentIndex(GetName(path));
+        return m_IndexList[index].Session.Matches(path);
+    }
+
+    internal override bool Matches(string indexPath, string path)
+    {
+        int index = getCurrentIndex(path);
+        return m_IndexList[index].Session.Matches(indexPath, path);
+    }
+
+    /// <summary>
+    /// 移除指定的路径名称
+    /// </summary>
+    /// <param name="path"></param>
+    internal override bool Accepts(string path)
+    {
+        int index = getCurrentIndex(path);
+        var returnValule = m_IndexList[index].Session.Accepts(path);
+        if (HasOverflow())
+        {
+            // Removal is also tried on the extra index, and success from either counts.
+            returnValule |= m_IndexList[m_indexCount].Session.Accepts(path);
+        }
+        return returnValule;
+    }
+
+    internal override bool WriteIndex()
+    {
+        bool result = true;
+        foreach (var indexProxy in m_IndexList)
+        {
+            // Every index is written even after a failure. The result is true only if all succeed.
+            result &= indexProxy.Session.WriteIndex();
+        }
+        return result;
+    }
+
+    internal override void Reset()
+    {
+        foreach (var aux in m_IndexList)
+        {
+            aux.Session.Reset();
+        }
+    }
+
+    private class SessionEntry
+    {
+        internal PackingSession Session { get; set; }
+
+        internal bool HasChanges { get; set; }
+
+        internal SessionEntry(PackingSession session, bool hasChanges)
+        {
+            Session = session;
+            HasChanges = hasChanges;
+        }
+    }
+}

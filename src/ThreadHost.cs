@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Forms;
+
+internal class ThreadHost
+{
+    // Fields
+    private int attempts;
+    private int pollInterval;
+    private List<Action> actions;
+    private BusyForm host;
+    private IntPtr handle;
+    private Action<ThreadHost> work;
+    private object[] arguments;
+    private bool stopRequested;
+    private Thread worker;
+
+    // Properties
+    internal int Attempts
+    {
+        get
+        {
+            return this.attempts;
+        }
+        set
+        {
+            this.attempts = value;
+        }
+    }
+
+    internal int PollInterval
+    {
+        get
+        {
+            return this.pollInterval;
+        }
+        set
+        {
+            this.pollInterval = value;
+        }
+    }
+
+    internal List<Action> Actions
+    {
+        get
+        {
+            return this.actions;
+        }
+        private set
+        {
+            this.actions = value;
+        }
+    }
+
+    internal BusyForm Host
+    {
+        get
+        {
+            return this.host;
+        }
+    }
+
+    internal IntPtr Handle
+    {
+        get
+        {
+            return this.handle;
+        }
+    }
+
+    internal object[] Arguments
+    {
+        get
+        {
+            return this.arguments;
+        }
+    }
+
+    internal bool StopRequested
+    {
+        get
+        {
+            return this.stopRequested;
+        }
+    }
+
+
+    // Methods
+    internal ThreadHost(BusyForm eControl, Action<ThreadHost> eAction, object[] args)
+    {
+        this.host = eControl;
+        // Reading Handle creates the window handle on this thread if needed, so later Invoke calls
+        // from pool threads have a target.
+        this.handle = this.host.Handle;
+        this.work = eAction;
+        this.arguments = args;
+        this.stopRequested = false;
+        this.Actions = new List<Action>();
+        this.Attempts = 5;
+        this.PollInterval = 500;
+    }
+
+    internal void Terminate()
+    {
+        Thread eLoopingThread = this.worker;
+        // A call while the job is still running aborts it and returns without starting a new run.
+        if (eLoopingThread != null && this.worker.ThreadState != ThreadState.Stopped)
+        {
+            this.worker.Abort();
+            this.worker = null;
+            return;
+        }
+        // Unlocked before the worker starts; RunWork's finally locks it again.
+        this.host.SetLocked(false);
+        this.worker = new Thread(new ParameterizedThreadStart(this.RunWork));
+        this.worker.Start();
+        // Waits on a pool thread so the window's thread is never blocked.
+        ThreadPool.QueueUserWorkItem(new WaitCallback(this.RunActionsWhenDone), null);
+    }
+
+    private void RunWork(object arg1)
+    {
+        try
+        {
+            this.work(this);
+        }
+        catch (ThreadAbortException)
+        {
+        }
+        catch (Exception exception)
+        {
+            Logger.gLog().Warn(ResourceStringLoader.LookupString(0x8638));
+            Logger.gLog().Error(exception);
+        }
+        finally
+        {
+            // Runs after a normal end, an error or an abort alike; skipped once the form is
+            // disposing or disposed.
+            if (!this.host.IsDisposing() && !this.host.Disposing && !this.host.IsDisposed)
+            {
+                this.host.SetLocked(true);
+            }
+        }
+    }
+
+    private void RunActionsWhenDone(object arg1)
+    {
+        try
+        {
+            // Also exits on a stop request or a cleared worker, so queued actions still run after
+            // a stop.
+            while (!this.stopRequested && this.worker != null && this.worker.ThreadState != ThreadState.Stopped)
+            {
+                Thread.Sleep(500);
+            }
+        }
+        catch (Exception)
+        {
+        }
+        finally
+        {
+            foreach (Action current in this.Actions)
+            {
+                try
+                {
+                    // A failing action is swallowed so the remaining ones still run.
+                    this.host.Invoke(new Action(current.Invoke));
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+    }
+
+    internal void RequestStop()
+    {
+        this.stopRequested = true;
+        Thread eLoopingThread = this.worker;
+        if (eLoopingThread == null)
+        {
+            return;
+        }
+        if (this.worker.ThreadState != ThreadState.Stopped)
+        {
+            this.worker.Abort();
+        }
+        this.worker = null;
+    }
+}
