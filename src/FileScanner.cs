@@ -100,8 +100,8 @@ class FileScanner
         }
         catch (Exception e)
         {
-            Logger.Instance().Write(ResourceStringLoader.LookupString(54622));
-            Logger.Instance().WriteException(e);
+            Logger.GetInstance().Write(ResourceStringLoader.LookupString(54622));
+            Logger.GetInstance().LogException(e);
         }
     }
 
@@ -296,13 +296,13 @@ class FileScanner
             bool enabled = validator.IsEnabled();
             HashSet<string> hashSet = new HashSet<string>();
             this.CollectFiles(Path.Combine(InstallPathResolver.ResolveInstallPath(), folder), string.Empty, ref hashSet, validator);
-            // Finish is called only when the validator reports enabled or at least one file was
+            // WriteIndex is called only when the validator reports enabled or at least one file was
             // collected. Its result is only logged and does not change the return value.
             if (enabled || hashSet.Count > 0)
             {
-                bool result = validator.Finish();
-                Logger.Instance().Write(string.Format(ResourceStringLoader.LookupString(54736), result));
-                // Collected files are deleted only after Finish, so sources remain if anything
+                bool result = validator.WriteIndex();
+                Logger.GetInstance().Write(string.Format(ResourceStringLoader.LookupString(54736), result));
+                // Collected files are deleted only after WriteIndex, so sources remain if anything
                 // before this line throws.
                 FileHelper.DeleteAll(hashSet);
             }
@@ -310,8 +310,8 @@ class FileScanner
         }
         catch (Exception e2)
         {
-            Logger.Instance().Write(string.Format(ResourceStringLoader.LookupString(54729), folder));
-            Logger.Instance().WriteException(e2);
+            Logger.GetInstance().Write(string.Format(ResourceStringLoader.LookupString(54729), folder));
+            Logger.GetInstance().LogException(e2);
         }
         return flag;
     }

@@ -23,6 +23,27 @@ internal class LoginDialog : OverlayForm
     private string haizi;
     private string t_uid;
 
+    internal LoginDialog(BusyForm owner) : base(owner)
+    {
+        InitializeComponent();
+        if (owner != null && owner.HasOverlay())
+        {
+            owner.EnsureOverlay().TrackForm(this);
+        }
+        stv_follow_create.MouseDown += new MouseEventHandler(on_evt_MouseDown);
+        stv_follow_name.TextKeyDown += new KeyEventHandler(stv_follow_name_KeyDown);
+        stv_follow_name.TextPreviewKeyDown += new PreviewKeyDownEventHandler(stv_follow_name_PreviewKeyDown);
+        stv_follow_id.TextKeyDown += new KeyEventHandler(stv_follow_id_KeyDown);
+        stv_follow_id.TextPreviewKeyDown += new PreviewKeyDownEventHandler(stv_follow_id_PreviewKeyDown);
+        stv_follow_token.TextKeyDown += new KeyEventHandler(stv_follow_token_KeyDown);
+        stv_follow_langs = Section.Load();
+        stv_follow_lang.AddItem("Server");
+        foreach (Section section in stv_follow_langs)
+        {
+            stv_follow_lang.AddItem(section.Name);
+        }
+    }
+
     private void InitializeComponent()
     {
         var componentResourceManager = new ComponentResourceManager(typeof (LoginDialog));
@@ -214,7 +235,7 @@ internal class LoginDialog : OverlayForm
     }
 
     /// <summary>
-    /// Runs when the signup request finishes. Success, Failed and Blocked leave without calling
+    /// Runs when the signup request finishes. Success, Failure and Locked leave without calling
     /// SetLocked(true), so the inputs stay locked while the form closes or the process exits. Every
     /// other result re-enables input so the user can correct the entry.
     /// </summary>
@@ -232,31 +253,31 @@ internal class LoginDialog : OverlayForm
                 DialogResult = DialogResult.OK;
                 Close();
                 return;
-            case SignupRequest.SubmitResult.Failed:
+            case SignupRequest.SubmitResult.Failure:
                 ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(40574), this);
                 DialogResult = DialogResult.Cancel;
                 Close();
                 return;
-            case SignupRequest.SubmitResult.Blocked:
+            case SignupRequest.SubmitResult.Locked:
                 ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(40574), this);
                 // A blocked result ends the whole process with exit code 0 once the error has been
                 // shown.
                 Application.ExitThread();
                 Environment.Exit(0);
                 return;
-            case SignupRequest.SubmitResult.InvalidUserName:
+            case SignupRequest.SubmitResult.Invalid:
                 status_update(ResourceStringLoader.LookupString(40457));
                 break;
-            case SignupRequest.SubmitResult.InvalidPassword:
+            case SignupRequest.SubmitResult.NotFound:
                 status_update(ResourceStringLoader.LookupString(40697));
                 break;
-            case SignupRequest.SubmitResult.InvalidPhoneNumber:
+            case SignupRequest.SubmitResult.Expired:
                 status_update(ResourceStringLoader.LookupString(40581));
                 break;
-            case SignupRequest.SubmitResult.UserNameTaken:
+            case SignupRequest.SubmitResult.Duplicate:
                 status_update(ResourceStringLoader.LookupString(40612));
                 break;
-            case SignupRequest.SubmitResult.ServerError:
+            case SignupRequest.SubmitResult.Unknown:
                 status_update(ResourceStringLoader.LookupString(33143));
                 break;
         }

@@ -31,7 +31,7 @@ class MessageSelectionDialog : OverlayForm
         this.selectedMessage = string.Empty;
         if (busyForm != null && busyForm.HasOverlay())
         {
-            busyForm.EnsureOverlay().sr(this);
+            busyForm.EnsureOverlay().TrackForm(this);
         }
         foreach (ObrotorDualButton obrotorDualButton in this.messageButtons)
         {

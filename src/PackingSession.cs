@@ -50,8 +50,8 @@ class PackingSession : ValidatorBase
     /// </summary>
     private void LoadException(string obj)
     {
-        Logger.GetInstance().Error(string.Format(ResourceStringLoader.LookupString(53789), m_indexPath, m_errorType));
-        Logger.GetInstance().Error(obj);
+        Logger.GetInstance().LogError(string.Format(ResourceStringLoader.LookupString(53789), m_indexPath, m_errorType));
+        Logger.GetInstance().LogError(obj);
     }
 
     internal IndexKind GetIndexType()

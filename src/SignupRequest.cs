@@ -150,13 +150,13 @@ internal class SignupRequest
 		{
 			if (jobject == null)
 			{
-				Logger.bkb().bke(ResourceStringLoader.LookupString(47948));
+				Logger.GetInstance().LogError(ResourceStringLoader.LookupString(47948));
 			}
 			else
 			{
-				Logger.bkb().bke(string.Format(ResourceStringLoader.LookupString(47975), jobject.ToString()));
+				Logger.GetInstance().LogError(string.Format(ResourceStringLoader.LookupString(47975), jobject.ToString()));
 			}
-			Logger.bkb().bkc(ex);
+			Logger.GetInstance().LogException(ex);
 			result = SignupRequest.SubmitResult.Failure;
 		}
 		// Runs on the pool thread on every path, so the callback always arrives at least one
@@ -213,7 +213,7 @@ internal class SignupRequest
 	{
 		if (string.IsNullOrEmpty(this.phoneNumber))
 		{
-			ProcessRegistry.GetInstance().oi(ResourceStringLoader.LookupString(48106), this.dispatcher);
+			ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(48106), this.dispatcher);
 			return false;
 		}
 		string text = this.phoneNumber;
@@ -224,7 +224,7 @@ internal class SignupRequest
 			// char.IsDigit also accepts non-ASCII decimal digits. "12-34" passes, "+1" fails.
 			if (!char.IsDigit(c) && c != '-')
 			{
-				ProcessRegistry.GetInstance().oi(ResourceStringLoader.LookupString(48014), this.dispatcher);
+				ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(48014), this.dispatcher);
 				return false;
 			}
 			num++;
@@ -236,18 +236,18 @@ internal class SignupRequest
 	{
 		if (string.IsNullOrEmpty(this.userName))
 		{
-			ProcessRegistry.GetInstance().oi(ResourceStringLoader.LookupString(47691), this.dispatcher);
+			ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(47691), this.dispatcher);
 			return false;
 		}
 		// Both bounds are inclusive and are passed into the message text.
 		if (AppResources.Padding > this.userName.Length || AppResources.Margin < this.userName.Length)
 		{
-			ProcessRegistry.GetInstance().oi(string.Format(ResourceStringLoader.LookupString(47721), AppResources.Padding, AppResources.Margin), this.dispatcher);
+			ProcessRegistry.GetInstance().ShowErrorOnForm(string.Format(ResourceStringLoader.LookupString(47721), AppResources.Padding, AppResources.Margin), this.dispatcher);
 			return false;
 		}
 		if (SignupRequest.HasNonHangul(this.userName))
 		{
-			ProcessRegistry.GetInstance().oi(ResourceStringLoader.LookupString(47656), this.dispatcher);
+			ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(47656), this.dispatcher);
 			return false;
 		}
 		return true;
@@ -257,17 +257,17 @@ internal class SignupRequest
 	{
 		if (string.IsNullOrEmpty(this.password))
 		{
-			ProcessRegistry.GetInstance().oi(ResourceStringLoader.LookupString(47866), this.dispatcher);
+			ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(47866), this.dispatcher);
 			return false;
 		}
 		if (AppResources.Padding > this.password.Length || AppResources.Margin < this.password.Length)
 		{
-			ProcessRegistry.GetInstance().oi(string.Format(ResourceStringLoader.LookupString(47774), AppResources.Padding, AppResources.Margin), this.dispatcher);
+			ProcessRegistry.GetInstance().ShowErrorOnForm(string.Format(ResourceStringLoader.LookupString(47774), AppResources.Padding, AppResources.Margin), this.dispatcher);
 			return false;
 		}
 		if (SignupRequest.HasNonHangul(this.password))
 		{
-			ProcessRegistry.GetInstance().oi(ResourceStringLoader.LookupString(48451), this.dispatcher);
+			ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(48451), this.dispatcher);
 			return false;
 		}
 		return true;

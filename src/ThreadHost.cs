@@ -130,8 +130,8 @@ internal class ThreadHost
         }
         catch (Exception exception)
         {
-            Logger.gLog().Warn(ResourceStringLoader.LookupString(0x8638));
-            Logger.gLog().Error(exception);
+            Logger.GetInstance().LogError(ResourceStringLoader.LookupString(0x8638));
+            Logger.GetInstance().LogException(exception);
         }
         finally
         {

@@ -290,7 +290,7 @@ namespace ZalvaRex.UI.Controls
             this.isFormReceived = true;
             // The hover state is driven by the form's overlay mouse-move event rather than this
             // control's own mouse events.
-            target.EnsureOverlay().invoke_mouse_move += _invokeUpdate;
+            target.EnsureOverlay().MouseMoved += _invokeUpdate;
         }
 
         #endregion
@@ -302,7 +302,7 @@ namespace ZalvaRex.UI.Controls
                 return;
             }
             this.isFormReceived = true;
-            target.EnsureOverlay().invoke_mouse_move += _invokeUpdate;
+            target.EnsureOverlay().MouseMoved += _invokeUpdate;
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using ZalvaRex.Objects;
 using System;
 using System.ComponentModel;
 using System.Drawing;

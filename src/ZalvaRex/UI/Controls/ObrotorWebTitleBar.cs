@@ -512,10 +512,10 @@ namespace ZalvaRex.UI.Controls
             // sits outside a form, so that check must stay before the message is sent.
             if (e.Button == MouseButtons.Left && this.DesignMode == false && !this.isLoading && this.IsToggleEnabled() && this.ParentForm != null)
             {
-                NativeMethods.avj();
+                NativeMethods.ReleaseCapture();
                 // The message goes to the parent form's handle, not to this control, so the whole
                 // window moves rather than the bar.
-                NativeMethods.avg(this.ParentForm.Handle, NativeMethods.WindowMessage.WM_NCLBUTTONDOWN, NativeMethods.atl, 0);
+                NativeMethods.SendMessage(this.ParentForm.Handle, NativeMethods.WindowMessage.WM_NCLBUTTONDOWN, NativeMethods.HTCAPTION, 0);
             }
         }
 

@@ -1,0 +1,6 @@
+internal class Coordinates
+{
+    internal int X { get; set; }
+
+    internal int Y { get; set; }
+}

@@ -1,0 +1,5 @@
+internal enum IndexKind
+{
+    None,
+    Remaster,
+}

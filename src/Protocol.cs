@@ -1,0 +1,6 @@
+internal class Protocol
+{
+    internal enum ReceiveState
+    {
+    }
+}

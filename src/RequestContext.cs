@@ -1,0 +1,5 @@
+internal enum RequestContext
+{
+    Completed,
+    Failed,
+}

@@ -1,0 +1,6 @@
+internal enum ScanMode
+{
+    Service,
+    Extra,
+    Full,
+}
