@@ -1,0 +1,175 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using ZalvaRex.UI.Controls;
+using ZalvaRex.UI.Controls.ComboBox;
+
+public class CoreTests
+{
+    [Fact]
+    public void AJobRunThroughTryShowJobLocksTheFormWhileItRunsAndThenRunsTheDoneAction()
+    {
+        using (var form = new BusyForm())
+        {
+            bool lockedWhileRunning = true;
+            object[] seenArguments = null;
+            bool done = false;
+            form.TryShowJob(host => { lockedWhileRunning = host.Host.IsLocked(); seenArguments = host.Arguments; }, new object[] { 7 }, () => done = true, 5, 500);
+            TestSupport.PumpUntil(() => done);
+            Assert.False(lockedWhileRunning);
+            Assert.Equal(new object[] { 7 }, seenArguments);
+            Assert.True(form.IsLocked());
+        }
+    }
+
+    [Fact]
+    public void AFailingJobStillReopensTheFormAndRunsTheDoneAction()
+    {
+        using (var form = new BusyForm())
+        {
+            bool done = false;
+            form.TryShowJob(host => { throw new InvalidOperationException(); }, null, () => done = true, 5, 500);
+            TestSupport.PumpUntil(() => done);
+            Assert.True(form.IsLocked());
+        }
+    }
+
+    [Fact]
+    public void ErrorAndInfoMessagesOpenOverAFormAndCloseWithTheirOkButton()
+    {
+        using (var form = new BusyForm())
+        using (var closer = new DialogCloser())
+        {
+            form.Show();
+            ProcessRegistry.GetInstance().ShowErrorOnForm("error text", form);
+            ProcessRegistry.GetInstance().ShowInfoOnForm("info text", form);
+            Assert.Equal(new[] { "error text", "info text" }, closer.Messages);
+            Assert.Empty(Application.OpenForms.OfType<MessageDialog>());
+        }
+    }
+
+    [Fact]
+    public void TheComboBoxPopUpSelectsTheClickedRowAndKeepsTheSelectionWhenItLosesFocus()
+    {
+        using (var form = new BusyForm())
+        {
+            var combo = new ObrotorComboBox();
+            combo.Size = new Size(100, 30);
+            form.Controls.Add(combo);
+            combo.AddItem("first");
+            combo.AddItem("second");
+            combo.AddItem("third");
+            form.Show();
+
+            TestSupport.Click(combo);
+            ComboDropDown dropDown = Application.OpenForms.OfType<ComboDropDown>().Single();
+            TestSupport.PumpUntil(() => dropDown.Height >= 3 * 31 + 1);
+            TestSupport.Click(dropDown, MouseButtons.Left, 10, 1 + 31 + 15);
+            TestSupport.PumpUntil(() => dropDown.IsDisposed);
+            Assert.Equal(1, combo.GetSelectedIndex());
+            Assert.Equal("second", combo.GetSelectedText());
+
+            TestSupport.Click(combo);
+            dropDown = Application.OpenForms.OfType<ComboDropDown>().Single();
+            TestSupport.Click(dropDown, MouseButtons.Right, 10, 1 + 15);
+            typeof(Form).GetMethod("OnDeactivate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(dropDown, new object[] { EventArgs.Empty });
+            TestSupport.PumpUntil(() => dropDown.IsDisposed);
+            Assert.Equal(1, combo.GetSelectedIndex());
+        }
+    }
+
+    [Fact]
+    public void TheCheckBoxFlipsOnlyOnAnEnabledLeftClick()
+    {
+        var box = new ObrotorCheckBox();
+        TestSupport.Click(box, MouseButtons.Right);
+        Assert.False(box.Checked);
+        TestSupport.Click(box);
+        Assert.True(box.Checked);
+        box.toggle_ui(false);
+        TestSupport.Click(box);
+        Assert.True(box.Checked);
+    }
+
+    [Fact]
+    public void TheDualButtonReportsOnlyEnabledLeftClicksOnItsInnerButton()
+    {
+        var button = new ObrotorDualButton();
+        var inner = TestSupport.Field<ObrotorButton>(button, "innerButton");
+        int reported = 0;
+        button.InnerButtonClicked += (outer, clicked, e) => { Assert.Same(button, outer); Assert.Same(inner, clicked); reported++; };
+        TestSupport.Click(inner);
+        TestSupport.Click(inner, MouseButtons.Right);
+        button.toggle_ui(false);
+        TestSupport.Click(inner);
+        Assert.Equal(1, reported);
+    }
+
+    [Fact]
+    public void TheWaitProgressRunsBetweenStartAndStop()
+    {
+        var progress = new ObrotorWaitProgress();
+        Assert.False(progress.IsRunning());
+        progress.StartProgress();
+        Assert.True(progress.IsRunning());
+        progress.StopProgress();
+        Assert.False(progress.IsRunning());
+    }
+
+    [Fact]
+    public void KeyHelpersAcceptOnlyUnmodifiedKeysAndDigits()
+    {
+        Assert.True(TextBoxKeyHelpers.IsPlainEnter(new KeyEventArgs(Keys.Return)));
+        Assert.False(TextBoxKeyHelpers.IsPlainEnter(new KeyEventArgs(Keys.Return | Keys.Shift)));
+        Assert.True(TextBoxKeyHelpers.IsPlainTab(new KeyEventArgs(Keys.Tab)));
+        Assert.False(TextBoxKeyHelpers.IsPlainTab(new KeyEventArgs(Keys.Tab | Keys.Control)));
+        Assert.False(TextBoxKeyHelpers.IsPlainTabPreview(new PreviewKeyDownEventArgs(Keys.Tab | Keys.Alt)));
+        Assert.True(TextBoxKeyHelpers.IsPlainTabPreview(new PreviewKeyDownEventArgs(Keys.Tab)));
+
+        var textBox = new TextBox();
+        TextBoxKeyHelpers.HookKeyPress(textBox);
+        var letter = new KeyPressEventArgs('a');
+        var backspace = new KeyPressEventArgs('\b');
+        var digit = new KeyPressEventArgs('7');
+        foreach (var e in new[] { letter, backspace, digit })
+        {
+            typeof(Control).GetMethod("OnKeyPress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(textBox, new object[] { e });
+        }
+        Assert.True(letter.Handled);
+        Assert.False(backspace.Handled);
+        Assert.False(digit.Handled);
+    }
+
+    [Fact]
+    public void FrameRendererDrawsEachFrameOnBlackIntoANewBitmap()
+    {
+        using (var image = new Bitmap(4, 3))
+        {
+            image.SetPixel(1, 1, Color.Red);
+            FrameRenderer renderer = FrameRenderer.Create(image);
+            using (Image first = renderer.RenderCurrentFrame())
+            using (Image second = renderer.RenderCurrentFrame())
+            {
+                Assert.NotSame(first, second);
+                Assert.Equal(new Size(4, 3), first.Size);
+                Assert.Equal(Color.Black.ToArgb(), ((Bitmap)first).GetPixel(0, 0).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), ((Bitmap)second).GetPixel(1, 1).ToArgb());
+            }
+        }
+    }
+
+    [Fact]
+    public void RetriesStopAfterSixtyAttemptsBeforeReceiveStageFive()
+    {
+        var policy = new RetryPolicy2();
+        Assert.True(policy.WaitBeforeRetry((Protocol.ReceiveState)0));
+        for (int i = 0; i < 60; i++)
+        {
+            policy.RecordAttempt();
+        }
+        Assert.False(policy.WaitBeforeRetry((Protocol.ReceiveState)4));
+        Assert.True(policy.WaitBeforeRetry((Protocol.ReceiveState)5));
+    }
+}
