@@ -31,7 +31,7 @@ internal class ProcessRegistry
         }
         else if (form.InvokeRequired)
         {
-            form.Invoke(new Action<string, Form, Action<IWin32Window, string, string>, Action<string, string>>(Show), message, form, showModal, showCentered);
+            form.Invoke(new Action(() => showModal(form, message, string.Empty)));
         }
         else
         {
