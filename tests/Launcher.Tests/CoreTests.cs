@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Xunit;
 using ZalvaRex.UI.Controls;
@@ -78,6 +79,68 @@ public class CoreTests
             TestSupport.PumpUntil(() => dropDown.IsDisposed);
             Assert.Equal(1, combo.GetSelectedIndex());
         }
+    }
+
+    [Fact]
+    public void TheComboBoxPopUpClosesOnAPickWhileAModallyShownFormIsActive()
+    {
+        using (var dialog = new BusyForm())
+        {
+            var combo = new ObrotorComboBox();
+            combo.Size = new Size(100, 30);
+            dialog.Controls.Add(combo);
+            combo.AddItem("first");
+            combo.AddItem("second");
+            Exception failure = null;
+            dialog.Shown += (sender, e) =>
+            {
+                try
+                {
+                    TestSupport.Click(combo);
+                    ComboDropDown dropDown = Application.OpenForms.OfType<ComboDropDown>().Single();
+                    TestSupport.PumpUntil(() => dropDown.Height >= 2 * 31 + 1);
+                    // As a window manager does when the click comes before it activates the pop-up.
+                    SetActiveWindow(dialog.Handle);
+                    Assert.Same(dialog, Form.ActiveForm);
+                    TestSupport.Click(dropDown, MouseButtons.Left, 10, 1 + 31 + 15);
+                    TestSupport.PumpUntil(() => dropDown.IsDisposed, 3000);
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+                SetActiveWindow(IntPtr.Zero);
+                dialog.Close();
+            };
+            dialog.ShowDialog();
+            Assert.Null(failure);
+            Assert.Equal(1, combo.GetSelectedIndex());
+        }
+    }
+
+    [DllImport("libX11.so.6")]
+    private static extern IntPtr XOpenDisplay(IntPtr name);
+
+    [DllImport("libX11.so.6")]
+    private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+
+    [DllImport("libX11.so.6")]
+    private static extern IntPtr XDefaultRootWindow(IntPtr display);
+
+    [DllImport("libX11.so.6")]
+    private static extern int XChangeProperty(IntPtr display, IntPtr window, IntPtr property, IntPtr type, int format, int mode, ref IntPtr data, int count);
+
+    [DllImport("libX11.so.6")]
+    private static extern int XCloseDisplay(IntPtr display);
+
+    /// <summary>
+    /// Sets the root window's _NET_ACTIVE_WINDOW, which Mono reads as Form.ActiveForm.
+    /// </summary>
+    private static void SetActiveWindow(IntPtr window)
+    {
+        IntPtr display = XOpenDisplay(IntPtr.Zero);
+        XChangeProperty(display, XDefaultRootWindow(display), XInternAtom(display, "_NET_ACTIVE_WINDOW", false), (IntPtr)33, 32, 0, ref window, 1);
+        XCloseDisplay(display);
     }
 
     [Fact]

@@ -51,6 +51,9 @@ namespace ZalvaRex.UI.Controls.ComboBox
 
         private void ComboDropDown_Shown(object sender, EventArgs e)
         {
+            // Show() activates the pop-up on Windows but not under Mono on X11, where only an
+            // active pop-up is deactivated by a click elsewhere.
+            Activate();
             showTimer.Start();
         }
 
@@ -111,6 +114,13 @@ namespace ZalvaRex.UI.Controls.ComboBox
             closing = true;
             showTimer.Dispose();
             Close();
+            if (!IsDisposed)
+            {
+                // Mono refuses Close() while another form is shown modally, so the pop-up raises
+                // its closing event itself and goes.
+                OnFormClosing(new FormClosingEventArgs(CloseReason.UserClosing, false));
+                Dispose();
+            }
         }
     }
 }
