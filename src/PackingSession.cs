@@ -23,8 +23,11 @@ class PackingSession : ValidatorBase
         m_errorType = ResourceStringLoader.LookupString(53778);
         m_packingWrapper = new PackingWrapper();
         m_packingWrapper.SetReadType(ReadTypeInDll.RT_WithGzip);
-        m_packingWrapper.InitializeManager(Marshal.StringToHGlobalAnsi(InstallPathResolver.ResolveInstallPath()).ToPointer(),
-                                           Marshal.StringToHGlobalAnsi(m_indexPath).ToPointer());
+        IntPtr installPath = Marshal.StringToHGlobalAnsi(InstallPathResolver.ResolveInstallPath());
+        IntPtr indexPathPointer = Marshal.StringToHGlobalAnsi(m_indexPath);
+        m_packingWrapper.InitializeManager(installPath.ToPointer(), indexPathPointer.ToPointer());
+        Marshal.FreeHGlobal(installPath);
+        Marshal.FreeHGlobal(indexPathPointer);
         // Both callbacks are kept in fields so the delegates stay reachable as long as this
         // session, because the wrapper may call back at any later point.
         m_exeuctorType = new PackingWrapper.ProgressExecutor(OnProgress);
@@ -62,36 +65,45 @@ class PackingSession : ValidatorBase
 
     /// <summary>
     /// An index that is already Remaster returns false. Any other index returns the result of
-    /// TransformRemasterIndexType. GetIndexType overwrites m_errorType, so the transform runs under
-    /// its description.
+    /// TransformRemasterIndexType, which runs under its own description.
     /// </summary>
     internal override bool IsEnabled()
     {
-        m_errorType = ResourceStringLoader.LookupString(53968);
         if (GetIndexType() == IndexKind.Remaster)
         {
             return false;
         }
+        m_errorType = ResourceStringLoader.LookupString(53968);
         return m_packingWrapper.TransformRemasterIndexType();
     }
 
     internal override unsafe bool Matches(string path)
     {
         m_errorType = ResourceStringLoader.LookupString(53962);
-        return m_packingWrapper.AddElement(Marshal.StringToHGlobalAnsi(path).ToPointer(), true);
+        IntPtr nptr = Marshal.StringToHGlobalAnsi(path);
+        bool result = m_packingWrapper.AddElement(nptr.ToPointer(), true);
+        Marshal.FreeHGlobal(nptr);
+        return result;
     }
 
     internal override unsafe bool Matches(string indexPath, string path)
     {
         m_errorType = ResourceStringLoader.LookupString(53987);
-        return m_packingWrapper.AddElement(Marshal.StringToHGlobalAnsi(indexPath).ToPointer(),
-                                           Marshal.StringToHGlobalAnsi(path).ToPointer(), true);
+        IntPtr nptr1 = Marshal.StringToHGlobalAnsi(indexPath);
+        IntPtr nptr2 = Marshal.StringToHGlobalAnsi(path);
+        bool result = m_packingWrapper.AddElement(nptr1.ToPointer(), nptr2.ToPointer(), true);
+        Marshal.FreeHGlobal(nptr1);
+        Marshal.FreeHGlobal(nptr2);
+        return result;
     }
 
     internal override unsafe bool Accepts(string path)
     {
         m_errorType = ResourceStringLoader.LookupString(53897);
-        return m_packingWrapper.RemoveFile(Marshal.StringToHGlobalAnsi(path).ToPointer());
+        IntPtr nptr = Marshal.StringToHGlobalAnsi(path);
+        bool result = m_packingWrapper.RemoveFile(nptr.ToPointer());
+        Marshal.FreeHGlobal(nptr);
+        return result;
     }
 
     internal override bool WriteIndex()
@@ -115,14 +127,20 @@ class PackingSession : ValidatorBase
     {
         IntPtr nptr1 = Marshal.StringToHGlobalAnsi(zipFilePath);
         IntPtr nptr2 = Marshal.StringToHGlobalAnsi(outPutFile);
-        return PackingWrapper.DecompressByGzipToFile((sbyte*)nptr1.ToPointer(), (sbyte*)nptr2.ToPointer());
+        bool result = PackingWrapper.DecompressByGzipToFile((sbyte*)nptr1.ToPointer(), (sbyte*)nptr2.ToPointer());
+        Marshal.FreeHGlobal(nptr1);
+        Marshal.FreeHGlobal(nptr2);
+        return result;
     }
 
     internal static unsafe bool DecompressBrotliToFile(string zipFilePath, string outPutFile)
     {
         IntPtr nptr1 = Marshal.StringToHGlobalAnsi(zipFilePath);
         IntPtr nptr2 = Marshal.StringToHGlobalAnsi(outPutFile);
-        return PackingWrapper.DecompressByBrotliToFile((sbyte*)nptr1.ToPointer(), (sbyte*)nptr2.ToPointer());
+        bool result = PackingWrapper.DecompressByBrotliToFile((sbyte*)nptr1.ToPointer(), (sbyte*)nptr2.ToPointer());
+        Marshal.FreeHGlobal(nptr1);
+        Marshal.FreeHGlobal(nptr2);
+        return result;
     }
 
     private readonly string m_indexPath;

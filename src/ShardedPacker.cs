@@ -103,8 +103,7 @@ class ShardedPacker : ValidatorBase
     /// <returns></returns>
     internal override bool Matches(string path)
     {
-        // Here only the file name picks the shard.
-        int index = getCurrentIndex(GetName(path));
+        int index = getCurrentIndex(path);
         return m_IndexList[index].Session.Matches(path);
     }
 

@@ -92,6 +92,18 @@ public class PackingTests : IDisposable
         Assert.All(shards, shard => Assert.Single(shard));
         Assert.Equal(16, shards.Select(shard => shard.Keys.Single()).Distinct().Count());
         Assert.Empty(TestSupport.ReadIndex(folder));
+
+        // An entry added by a path with a directory part is removed from the same shard. The two
+        // directory names shift the path's checksum by different amounts, so at least one path
+        // picks another shard than its file name alone would.
+        var packer = new ShardedPacker(folder, 16, false);
+        foreach (string directory in new[] { "sub", "subs" })
+        {
+            string nested = TestSupport.InstallPath(Path.Combine(folder, directory + "\\xa.dat"));
+            File.WriteAllText(nested, "nested");
+            Assert.True(packer.Matches(nested));
+            Assert.True(packer.Accepts(nested));
+        }
     }
 
     [Fact]
