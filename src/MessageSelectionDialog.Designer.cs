@@ -126,7 +126,7 @@ class MessageSelectionDialog : OverlayForm
         this.messageButton3.InnerLeft = 264;
         this.messageButton3.InnerTop = 18;
         this.messageButton3.InnerWidth = 21;
-        this.messageButton3.Location = new System.Drawing.Point(258, 301);
+        this.messageButton3.Location = new System.Drawing.Point(258, 238);
         this.messageButton3.Message = "";
         this.messageButton3.MessageColor = System.Drawing.Color.White;
         this.messageButton3.MessageFont = new System.Drawing.Font(ResourceStringLoader.LookupString(37464), 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 129);
@@ -152,7 +152,7 @@ class MessageSelectionDialog : OverlayForm
         this.messageButton4.InnerLeft = 264;
         this.messageButton4.InnerTop = 18;
         this.messageButton4.InnerWidth = 21;
-        this.messageButton4.Location = new System.Drawing.Point(258, 238);
+        this.messageButton4.Location = new System.Drawing.Point(258, 301);
         this.messageButton4.Message = "";
         this.messageButton4.MessageColor = System.Drawing.Color.White;
         this.messageButton4.MessageFont = new System.Drawing.Font(ResourceStringLoader.LookupString(37464), 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 129);

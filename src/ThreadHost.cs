@@ -111,7 +111,9 @@ internal class ThreadHost
             this.worker = null;
             return;
         }
-        // Unlocked before the worker starts; RunWork's finally locks it again.
+        // Unlocked before the worker starts; RunWork's finally locks it again. A stop requested
+        // for an earlier run does not end the wait for this one.
+        this.stopRequested = false;
         this.host.SetLocked(false);
         this.worker = new Thread(new ParameterizedThreadStart(this.RunWork));
         this.worker.Start();
