@@ -179,6 +179,33 @@ public class CoreTests
         Assert.True(progress.IsRunning());
         progress.StopProgress();
         Assert.False(progress.IsRunning());
+
+        progress.StartProgress();
+        progress.Dispose();
+        Assert.False(TestSupport.Field<Timer>(progress, "tProgress").Enabled);
+    }
+
+    [Fact]
+    public void TheTitleBarKeepsAnImageAssignedAgainAndAButtonsOtherCoordinate()
+    {
+        var bar = new ObrotorTitleBar();
+        var icon = new Bitmap(4, 4);
+        var background = new Bitmap(8, 8);
+        bar.IconImage = icon;
+        bar.IconImage = icon;
+        bar.BaseImage = background;
+        bar.BaseImage = background;
+        using (var target = new Bitmap(bar.Width, bar.Height))
+        {
+            bar.DrawToBitmap(target, new Rectangle(Point.Empty, bar.Size));
+        }
+        Assert.Equal(4, icon.Width);
+        Assert.Equal(8, background.Width);
+
+        bar.CloseLeft = 340;
+        bar.MinTop = 20;
+        Assert.Equal(new Point(340, 16), TestSupport.Field<ObrotorButton>(bar, "closeButton").Location);
+        Assert.Equal(new Point(326, 20), TestSupport.Field<ObrotorButton>(bar, "minButton").Location);
     }
 
     [Fact]

@@ -38,7 +38,7 @@ namespace ZalvaRex.UI.Controls {
                 System.Drawing.Image oldImage = baseImage;
                 baseImage = value;
                 try {
-                    if (oldImage != null) {
+                    if (oldImage != null && oldImage != value) {
                         oldImage.Dispose();
                     }
                 } catch (System.Exception) {
@@ -55,7 +55,7 @@ namespace ZalvaRex.UI.Controls {
                 System.Drawing.Image oldImage = hoverImage;
                 hoverImage = value;
                 try {
-                    if (oldImage != null) {
+                    if (oldImage != null && oldImage != value) {
                         oldImage.Dispose();
                     }
                 } catch (System.Exception) {
@@ -72,7 +72,7 @@ namespace ZalvaRex.UI.Controls {
                 System.Drawing.Image oldImage = disabledImage;
                 disabledImage = value;
                 try {
-                    if (oldImage != null) {
+                    if (oldImage != null && oldImage != value) {
                         oldImage.Dispose();
                     }
                 } catch (System.Exception) {
@@ -111,7 +111,7 @@ namespace ZalvaRex.UI.Controls {
         }
         private void ObrotorButton_MouseLeave(object sender, System.EventArgs e) {
             isHovered = false;
-            if (IsToggleEnabled() && baseImage != null) {
+            if (IsToggleEnabled() && (baseImage != null || hoverImage != null)) {
                 invoke_refresh();
             }
         }

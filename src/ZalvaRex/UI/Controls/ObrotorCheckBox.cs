@@ -133,7 +133,7 @@ namespace ZalvaRex.UI.Controls
                 baseImage = value;
                 try
                 {
-                    if (e != null)
+                    if (e != null && e != value)
                         e.Dispose();
                 }
                 catch (Exception)
@@ -160,7 +160,7 @@ namespace ZalvaRex.UI.Controls
                 checkedImage = value;
                 try
                 {
-                    if (e != null)
+                    if (e != null && e != value)
                         e.Dispose();
                 }
                 catch (Exception)
@@ -187,7 +187,7 @@ namespace ZalvaRex.UI.Controls
                 disabledImage = value;
                 try
                 {
-                    if (e != null)
+                    if (e != null && e != value)
                         e.Dispose();
                 }
                 catch (Exception)
@@ -282,7 +282,7 @@ namespace ZalvaRex.UI.Controls
                 messageFont = value;
                 // The replaced font is disposed, and unlike the image setters this call is not
                 // wrapped in try/catch. Do not assign a font that is shared with other controls.
-                if (e != null)
+                if (e != null && e != value)
                     e.Dispose();
                 invoke_refresh();
             }
@@ -342,8 +342,8 @@ namespace ZalvaRex.UI.Controls
             // disabled the text uses AppResources.PrimaryColor instead of MessageColor.
             if (!string.IsNullOrEmpty(message))
                 using (Brush eBr = new SolidBrush(IsToggleEnabled() ? messageColor : AppResources.PrimaryColor))
+                using (var eStr = new StringFormat())
                 {
-                    var eStr = new StringFormat();
                     // With a point origin, Center places the text's vertical middle on MessageTop,
                     // not its top edge.
                     eStr.LineAlignment = StringAlignment.Center;

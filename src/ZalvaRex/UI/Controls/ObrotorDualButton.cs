@@ -161,7 +161,7 @@ namespace ZalvaRex.UI.Controls
                 // The replaced font is disposed, so do not assign a font that is shared elsewhere.
                 var e = messageFont;
                 messageFont = value;
-                if (e != null)
+                if (e != null && e != value)
                     e.Dispose();
                 invoke_refresh();
             }
@@ -365,8 +365,8 @@ namespace ZalvaRex.UI.Controls
                 return;
             // Unlike the check box, the text keeps MessageColor in the disabled state.
             using (Brush eBr = new SolidBrush(messageColor))
+            using (var eStr = new StringFormat())
             {
-                var eStr = new StringFormat();
                 // The text's vertical middle sits on MessageTop; MessageLeft is its left edge.
                 eStr.LineAlignment = StringAlignment.Center;
                 m.Graphics.DrawString(message, messageFont, eBr, messageLocation, eStr);

@@ -79,6 +79,8 @@ namespace ZalvaRex.UI.Controls
 
         private bool isFormReceived;
 
+        private MouseMoveFilter formOverlay;
+
         private string hintText;
 
         private KeyEventHandler tb_key;
@@ -238,6 +240,19 @@ namespace ZalvaRex.UI.Controls
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                // Both connect methods may have subscribed to the same overlay.
+                if (this.formOverlay != null)
+                {
+                    this.formOverlay.MouseMoved -= _invokeUpdate;
+                    this.formOverlay.MouseMoved -= _invokeUpdate;
+                }
+                if (this.hoverImage != null)
+                {
+                    this.hoverImage.Dispose();
+                }
+            }
             base.Dispose(disposing);
         }
         #endregion
@@ -290,7 +305,8 @@ namespace ZalvaRex.UI.Controls
             this.isFormReceived = true;
             // The hover state is driven by the form's overlay mouse-move event rather than this
             // control's own mouse events.
-            target.EnsureOverlay().MouseMoved += _invokeUpdate;
+            this.formOverlay = target.EnsureOverlay();
+            this.formOverlay.MouseMoved += _invokeUpdate;
         }
 
         #endregion
@@ -302,7 +318,8 @@ namespace ZalvaRex.UI.Controls
                 return;
             }
             this.isFormReceived = true;
-            target.EnsureOverlay().MouseMoved += _invokeUpdate;
+            this.formOverlay = target.EnsureOverlay();
+            this.formOverlay.MouseMoved += _invokeUpdate;
         }
 
         /// <summary>
@@ -513,7 +530,7 @@ namespace ZalvaRex.UI.Controls
                 this.hoverImage = value;
                 try
                 {
-                    if (temp != null)
+                    if (temp != null && temp != value)
                     {
                         temp.Dispose();
                     }
@@ -684,8 +701,8 @@ namespace ZalvaRex.UI.Controls
                 if (!this.tb.Visible)
                 { 
                     using (Brush brush = new SolidBrush(AppResources.PrimaryColor))
+                    using (StringFormat fStr = new StringFormat())
                     {
-                        StringFormat fStr = new StringFormat();
                         fStr.LineAlignment = StringAlignment.Center;
                         // The hint starts at the inner margins plus the one-pixel border, so it
                         // moves with PaddingLeft and PaddingTop.

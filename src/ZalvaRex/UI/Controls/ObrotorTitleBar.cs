@@ -31,14 +31,14 @@ namespace ZalvaRex.UI.Controls
             get => this.iconImage;
             set
             {
-                // The control owns the assigned bitmap. The previous one is disposed here, so
-                // callers must not keep using a bitmap after replacing it. A failure while
-                // disposing is ignored so the repaint still happens.
+                // The control owns the assigned bitmap. The previous one is disposed here unless
+                // it is assigned again, so callers must not keep using a bitmap after replacing
+                // it. A failure while disposing is ignored so the repaint still happens.
                 Bitmap image = this.iconImage;
                 this.iconImage = value;
                 try
                 {
-                    if (image != null)
+                    if (image != null && image != value)
                     {
                         image.Dispose();
                     }
@@ -60,7 +60,7 @@ namespace ZalvaRex.UI.Controls
                 this.baseImage = value;
                 try
                 {
-                    if (image != null)
+                    if (image != null && image != value)
                     {
                         image.Dispose();
                     }
@@ -231,12 +231,11 @@ namespace ZalvaRex.UI.Controls
         public ObrotorTitleBar()
         {
             InitializeComponent();
-            // These start at 0,0 and are never read back from the buttons. CloseLeft and MinLeft
-            // therefore read 0 until assigned, while the buttons stay where InitializeComponent
-            // placed them (348,16 and 326,16).
+            // The button positions start where InitializeComponent placed them (348,16 and
+            // 326,16), so setting one coordinate keeps the other.
             this.iconLocation = new Point(0, 0);
-            this.closeLocation = new Point(0, 0);
-            this.minLocation = new Point(0, 0);
+            this.closeLocation = this.closeButton.Location;
+            this.minLocation = this.minButton.Location;
             // Dragging stays off until on_first_load runs from the Load event.
             this.awaitingFirstLoad = true;
             this.Paint += new global::System.Windows.Forms.PaintEventHandler(this.OnTitleBarPaint);

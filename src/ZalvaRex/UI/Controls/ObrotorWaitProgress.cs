@@ -53,6 +53,16 @@ namespace ZalvaRex.UI.Controls
             this.Name = "";
 			this.ResumeLayout(false);
 		}
+
+		protected override void Dispose(bool disposing)
+		{
+			// This container holds the animation timer, so disposing it stops the timer.
+			if (disposing && this.components != null)
+			{
+				this.components.Dispose();
+			}
+			base.Dispose(disposing);
+		}
 		#endregion 初始化
 
 		#region 属性
@@ -74,7 +84,7 @@ namespace ZalvaRex.UI.Controls
 				{
 					try
 					{
-						if (TmpValue != null) TmpValue.Dispose();
+						if (TmpValue != null && TmpValue != value) TmpValue.Dispose();
 					}
 					catch
 					{}

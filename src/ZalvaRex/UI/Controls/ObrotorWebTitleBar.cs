@@ -45,7 +45,7 @@ namespace ZalvaRex.UI.Controls
                 {
                     // The control takes ownership of the bitmap. The previous one is disposed on
                     // replacement, so a caller must not keep using the old instance.
-                    bool flag = this.iconImage != null;
+                    bool flag = this.iconImage != null && this.iconImage != value;
                     if (flag)
                     {
                         this.iconImage.Dispose();
@@ -69,7 +69,7 @@ namespace ZalvaRex.UI.Controls
             {
                 try
                 {
-                    bool flag = this.baseImage != null;
+                    bool flag = this.baseImage != null && this.baseImage != value;
                     if (flag)
                     {
                         this.baseImage.Dispose();
@@ -399,13 +399,13 @@ namespace ZalvaRex.UI.Controls
         public ObrotorWebTitleBar()
         {
             this.InitializeComponent();
-            // These fields start at 0,0 even though InitializeComponent places the buttons at x
-            // 304, 326 and 348, y 16. Each setter writes both coordinates. For example, setting
-            // CloseLeft = 340 alone moves the close button to (340, 0), not (340, 16).
+            // The button positions start where InitializeComponent places the buttons (x 304, 326
+            // and 348, y 16). Each setter writes both coordinates, so CloseLeft = 340 alone moves
+            // the close button to (340, 16).
             this.iconLocation = new Point(0, 0);
-            this.closeLocation = new Point(0, 0);
-            this.minLocation = new Point(0, 0);
-            this.homeLocation = new Point(0, 0);
+            this.closeLocation = this.closeButton.Location;
+            this.minLocation = this.minButton.Location;
+            this.homeLocation = this.homeButton.Location;
             // Blocks window dragging until on_first_load clears it.
             this.isLoading = true;
             // Handlers are attached after InitializeComponent because the buttons exist only from

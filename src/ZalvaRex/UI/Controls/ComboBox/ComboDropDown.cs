@@ -83,6 +83,7 @@ namespace ZalvaRex.UI.Controls.ComboBox
                     e.Graphics.DrawString(items[i], combo.ItemFont, fore, new RectangleF(row.X + 4, row.Y, row.Width - 4, row.Height), format);
                 }
             }
+            format.Dispose();
         }
 
         private void ComboDropDown_MouseClick(object sender, MouseEventArgs e)

@@ -61,7 +61,7 @@ namespace ZalvaRex.UI.Controls.ComboBox
 				// The control owns the assigned bitmap and disposes the previous one, so a
 				// replaced bitmap must not be used again.
 				Bitmap arrowImage = this._ArrowImage;
-				if (arrowImage != null)
+				if (arrowImage != null && arrowImage != value)
 				{
 					try
 					{
@@ -84,7 +84,7 @@ namespace ZalvaRex.UI.Controls.ComboBox
 			set
 			{
 				Bitmap arrowDisabledImage = this._ArrowDisabledImage;
-				if (arrowDisabledImage != null)
+				if (arrowDisabledImage != null && arrowDisabledImage != value)
 				{
 					try
 					{
@@ -199,7 +199,7 @@ namespace ZalvaRex.UI.Controls.ComboBox
 			{
 				// The previous font is disposed, so a font passed in must not be shared elsewhere.
 				Font itemFont = this._ItemFont;
-				if (itemFont != null)
+				if (itemFont != null && itemFont != value)
 				{
 					itemFont.Dispose();
 				}
@@ -327,6 +327,7 @@ namespace ZalvaRex.UI.Controls.ComboBox
 						clientRectangle = this.ClientRectangle;
 						int num2 = clientRectangle.Height / 2;
 						e.Graphics.DrawString(selected_data, this.Font, brush, (float)num, (float)num2, stringFormat);
+						stringFormat.Dispose();
 					}
 					finally
 					{
