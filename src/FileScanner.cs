@@ -263,7 +263,7 @@ class FileScanner
         {
             this.RaiseErrorOccurred(RequestContext.Failed);
         }
-        session.Reset();
+        session.Release();
         return flag;
     }
 
@@ -283,24 +283,24 @@ class FileScanner
         {
             this.RaiseErrorOccurred(RequestContext.Failed);
         }
-        packer.Reset();
+        packer.Release();
         return flag;
     }
 
-    private bool ProcessFolder(string folder, ValidatorBase validator)
+    private bool ProcessFolder(string folder, PackerBase packer)
     {
         bool flag = false;
         try
         {
             this.currentFolder = folder;
-            bool enabled = validator.IsEnabled();
+            bool transformed = packer.TransformToRemaster();
             HashSet<string> hashSet = new HashSet<string>();
-            this.CollectFiles(Path.Combine(InstallPathResolver.ResolveInstallPath(), folder), string.Empty, ref hashSet, validator);
-            // WriteIndex is called only when the validator reports enabled or at least one file was
+            this.CollectFiles(Path.Combine(InstallPathResolver.ResolveInstallPath(), folder), string.Empty, ref hashSet, packer);
+            // WriteIndex is called only when the index was transformed or at least one file was
             // collected. Its result is only logged and does not change the return value.
-            if (enabled || hashSet.Count > 0)
+            if (transformed || hashSet.Count > 0)
             {
-                bool result = validator.WriteIndex();
+                bool result = packer.WriteIndex();
                 Logger.GetInstance().Write(string.Format(ResourceStringLoader.LookupString(54736), result));
                 // Collected files are deleted only after WriteIndex, so sources remain if anything
                 // before this line throws.
@@ -320,7 +320,7 @@ class FileScanner
     /// Subdirectories are walked before this directory's own files, so nested files are handled
     /// first.
     /// </summary>
-    private void CollectFiles(string path, string relativePath, ref HashSet<string> processed, ValidatorBase validator)
+    private void CollectFiles(string path, string relativePath, ref HashSet<string> processed, PackerBase packer)
     {
         DirectoryInfo directoryInfo = new DirectoryInfo(path);
         this.directoryCounter.X = 0;
@@ -333,7 +333,7 @@ class FileScanner
             DirectoryInfo directoryInfo2 = directories[num];
             string childPath = Path.Combine(path, directoryInfo2.Name);
             string childRelativePath = Path.Combine(relativePath, directoryInfo2.Name);
-            this.CollectFiles(childPath, childRelativePath, ref processed, validator);
+            this.CollectFiles(childPath, childRelativePath, ref processed, packer);
             num++;
         }
         // Full mode limits file names to AppResources.Height, and other modes to
@@ -344,19 +344,19 @@ class FileScanner
         while (num < files.Length)
         {
             FileInfo fileInfo = files[num];
-            // Empty files are offered to Accepts but always queued for deletion, whatever it
+            // Empty files are offered to RemoveFile but always queued for deletion, whatever it
             // returns.
             if (fileInfo.Length == 0L)
             {
-                validator.Accepts(Path.Combine(relativePath, fileInfo.Name));
+                packer.RemoveFile(Path.Combine(relativePath, fileInfo.Name));
                 processed.Add(fileInfo.FullName);
             }
             else if (fileInfo.Name.Length <= maxNameLength)
             {
                 this.RaiseFileProcessed(fileInfo.FullName);
-                if (validator.Matches(fileInfo.FullName, Path.Combine(relativePath, fileInfo.Name)))
+                if (packer.AddFile(fileInfo.FullName, Path.Combine(relativePath, fileInfo.Name)))
                 {
-                    // Only files the validator matches are deleted later. The HashSet keeps each
+                    // Only files the packer adds are deleted later. The HashSet keeps each
                     // path once.
                     processed.Add(fileInfo.FullName);
                 }

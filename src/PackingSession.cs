@@ -5,7 +5,7 @@ using PackingLibrary;
 /// <summary>
 /// 主要用于将PackingWrapper进行封装,方便上层使用
 /// </summary>
-class PackingSession : ValidatorBase
+class PackingSession : PackerBase
 {
     /// <summary>
     /// 用于通知上层当前压缩的进度.
@@ -67,7 +67,7 @@ class PackingSession : ValidatorBase
     /// An index that is already Remaster returns false. Any other index returns the result of
     /// TransformRemasterIndexType, which runs under its own description.
     /// </summary>
-    internal override bool IsEnabled()
+    internal override bool TransformToRemaster()
     {
         if (GetIndexType() == IndexKind.Remaster)
         {
@@ -77,7 +77,7 @@ class PackingSession : ValidatorBase
         return m_packingWrapper.TransformRemasterIndexType();
     }
 
-    internal override unsafe bool Matches(string path)
+    internal override unsafe bool AddFile(string path)
     {
         m_errorType = ResourceStringLoader.LookupString(53962);
         IntPtr nptr = Marshal.StringToHGlobalAnsi(path);
@@ -86,18 +86,18 @@ class PackingSession : ValidatorBase
         return result;
     }
 
-    internal override unsafe bool Matches(string indexPath, string path)
+    internal override unsafe bool AddFile(string filePath, string entryName)
     {
         m_errorType = ResourceStringLoader.LookupString(53987);
-        IntPtr nptr1 = Marshal.StringToHGlobalAnsi(indexPath);
-        IntPtr nptr2 = Marshal.StringToHGlobalAnsi(path);
+        IntPtr nptr1 = Marshal.StringToHGlobalAnsi(filePath);
+        IntPtr nptr2 = Marshal.StringToHGlobalAnsi(entryName);
         bool result = m_packingWrapper.AddElement(nptr1.ToPointer(), nptr2.ToPointer(), true);
         Marshal.FreeHGlobal(nptr1);
         Marshal.FreeHGlobal(nptr2);
         return result;
     }
 
-    internal override unsafe bool Accepts(string path)
+    internal override unsafe bool RemoveFile(string path)
     {
         m_errorType = ResourceStringLoader.LookupString(53897);
         IntPtr nptr = Marshal.StringToHGlobalAnsi(path);
@@ -114,7 +114,7 @@ class PackingSession : ValidatorBase
         return m_packingWrapper.WriteIndex();
     }
 
-    internal override void Reset()
+    internal override void Release()
     {
         m_errorType = ResourceStringLoader.LookupString(53924);
         m_packingWrapper.FinalizeCommander();

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// Spreads entries over m_indexCount shard indexes chosen by a name checksum, with an optional
 /// extra index kept after the shards.
 /// </summary>
-class ShardedPacker : ValidatorBase
+class ShardedPacker : PackerBase
 {
     internal event FileFoundHandler ProgressChanged;
 
@@ -50,12 +50,12 @@ class ShardedPacker : ValidatorBase
     /// <summary>
     /// Every session is evaluated even after one returns true, so each entry's HasChanges is set.
     /// </summary>
-    internal override bool IsEnabled()
+    internal override bool TransformToRemaster()
     {
         bool result = false;
         foreach (var aux in m_IndexList)
         {
-            aux.HasChanges = aux.Session.IsEnabled();
+            aux.HasChanges = aux.Session.TransformToRemaster();
             result |= aux.HasChanges;
         }
         return result;
@@ -101,30 +101,30 @@ class ShardedPacker : ValidatorBase
     /// </summary>
     /// <param name="path"></param>
     /// <returns></returns>
-    internal override bool Matches(string path)
+    internal override bool AddFile(string path)
     {
         int index = getCurrentIndex(path);
-        return m_IndexList[index].Session.Matches(path);
+        return m_IndexList[index].Session.AddFile(path);
     }
 
-    internal override bool Matches(string indexPath, string path)
+    internal override bool AddFile(string filePath, string entryName)
     {
-        int index = getCurrentIndex(path);
-        return m_IndexList[index].Session.Matches(indexPath, path);
+        int index = getCurrentIndex(entryName);
+        return m_IndexList[index].Session.AddFile(filePath, entryName);
     }
 
     /// <summary>
     /// 移除指定的路径名称
     /// </summary>
     /// <param name="path"></param>
-    internal override bool Accepts(string path)
+    internal override bool RemoveFile(string path)
     {
         int index = getCurrentIndex(path);
-        var returnValule = m_IndexList[index].Session.Accepts(path);
+        var returnValule = m_IndexList[index].Session.RemoveFile(path);
         if (HasOverflow())
         {
             // Removal is also tried on the extra index, and success from either counts.
-            returnValule |= m_IndexList[m_indexCount].Session.Accepts(path);
+            returnValule |= m_IndexList[m_indexCount].Session.RemoveFile(path);
         }
         return returnValule;
     }
@@ -140,11 +140,11 @@ class ShardedPacker : ValidatorBase
         return result;
     }
 
-    internal override void Reset()
+    internal override void Release()
     {
         foreach (var aux in m_IndexList)
         {
-            aux.Session.Reset();
+            aux.Session.Release();
         }
     }
 

@@ -101,8 +101,8 @@ public class PackingTests : IDisposable
         {
             string nested = TestSupport.InstallPath(Path.Combine(folder, directory + "\\xa.dat"));
             File.WriteAllText(nested, "nested");
-            Assert.True(packer.Matches(nested));
-            Assert.True(packer.Accepts(nested));
+            Assert.True(packer.AddFile(nested));
+            Assert.True(packer.RemoveFile(nested));
         }
     }
 
