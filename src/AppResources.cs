@@ -13,16 +13,17 @@ internal static class AppResources
     internal static readonly string[] FullNames = { ResourceStringLoader.LookupString(54577), ResourceStringLoader.LookupString(54582), ResourceStringLoader.LookupString(54587), ResourceStringLoader.LookupString(54562), ResourceStringLoader.LookupString(54568), ResourceStringLoader.LookupString(54571) };
 
     /// <summary>
-    /// Longest file name packed in the Service and Extra modes; Height is the one for Full mode.
+    /// Longest file name packed in the Service and Extra modes; MaxFullFileNameLength is the one
+    /// for Full mode.
     /// </summary>
-    internal const int Width = 64;
+    internal const int MaxFileNameLength = 64;
 
-    internal const int Height = 128;
+    internal const int MaxFullFileNameLength = 128;
 
     /// <summary>
     /// Shortest and longest user name and password.
     /// </summary>
-    internal const int Padding = 4;
+    internal const int MinLength = 4;
 
-    internal const int Margin = 12;
+    internal const int MaxLength = 12;
 }

@@ -336,9 +336,9 @@ class FileScanner
             this.CollectFiles(childPath, childRelativePath, ref processed, packer);
             num++;
         }
-        // Full mode limits file names to AppResources.Height, and other modes to
-        // AppResources.Width.
-        int maxNameLength = (this.mode == ScanMode.Full) ? AppResources.Height : AppResources.Width;
+        // Full mode limits file names to AppResources.MaxFullFileNameLength, and other modes to
+        // AppResources.MaxFileNameLength.
+        int maxNameLength = (this.mode == ScanMode.Full) ? AppResources.MaxFullFileNameLength : AppResources.MaxFileNameLength;
         FileInfo[] files = directoryInfo.GetFiles();
         num = 0;
         while (num < files.Length)

@@ -91,7 +91,7 @@ internal class LoginRequest
         return true;
     }
 
-    private void Authenticate(Object state)
+    private void Authenticate(object state)
     {
         Dictionary<string, string> parameters = null;
         JObject response = null;
@@ -167,22 +167,22 @@ internal class LoginRequest
     private bool ValidateUserName()
     {
         if (string.IsNullOrEmpty(userName)) { ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(48330), loginForm); return false; }
-        if (AppResources.Padding > userName.Length) { ProcessRegistry.GetInstance().ShowErrorOnForm(string.Format(ResourceStringLoader.LookupString(48360), AppResources.Padding, AppResources.Margin), loginForm); return false; }
-        if (AppResources.Margin < userName.Length) { ProcessRegistry.GetInstance().ShowErrorOnForm(string.Format(ResourceStringLoader.LookupString(48360), AppResources.Padding, AppResources.Margin), loginForm); return false; }
-        if (IsValidText(userName)) { ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(48295), loginForm); return false; }
+        if (AppResources.MinLength > userName.Length) { ProcessRegistry.GetInstance().ShowErrorOnForm(string.Format(ResourceStringLoader.LookupString(48360), AppResources.MinLength, AppResources.MaxLength), loginForm); return false; }
+        if (AppResources.MaxLength < userName.Length) { ProcessRegistry.GetInstance().ShowErrorOnForm(string.Format(ResourceStringLoader.LookupString(48360), AppResources.MinLength, AppResources.MaxLength), loginForm); return false; }
+        if (HasHangul(userName)) { ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(48295), loginForm); return false; }
         return true;
     }
 
     private bool ValidatePassword()
     {
         if (string.IsNullOrEmpty(password)) { ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(49017), loginForm); return false; }
-        if (AppResources.Padding > password.Length) { ProcessRegistry.GetInstance().ShowErrorOnForm(string.Format(ResourceStringLoader.LookupString(48925), AppResources.Padding, AppResources.Margin), loginForm); return false; }
-        if (AppResources.Margin < password.Length) { ProcessRegistry.GetInstance().ShowErrorOnForm(string.Format(ResourceStringLoader.LookupString(48925), AppResources.Padding, AppResources.Margin), loginForm); return false; }
-        if (IsValidText(password)) { ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(49090), loginForm); return false; }
+        if (AppResources.MinLength > password.Length) { ProcessRegistry.GetInstance().ShowErrorOnForm(string.Format(ResourceStringLoader.LookupString(48925), AppResources.MinLength, AppResources.MaxLength), loginForm); return false; }
+        if (AppResources.MaxLength < password.Length) { ProcessRegistry.GetInstance().ShowErrorOnForm(string.Format(ResourceStringLoader.LookupString(48925), AppResources.MinLength, AppResources.MaxLength), loginForm); return false; }
+        if (HasHangul(password)) { ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(49090), loginForm); return false; }
         return true;
     }
 
-    internal static bool IsAllowedChar(char character)
+    internal static bool IsHangulChar(char character)
     {
         if ((character >= 44032) && (character <= 55215)) { return true; }
 
@@ -190,11 +190,11 @@ internal class LoginRequest
         return true;
     }
 
-    internal static bool IsValidText(string text)
+    internal static bool HasHangul(string text)
     {
         for (int index = 0; index < text.Length; ++index)
         {
-            if (IsAllowedChar(text[index])) { return true; }
+            if (IsHangulChar(text[index])) { return true; }
         }
         return false;
     }
@@ -246,8 +246,7 @@ internal class UpdateRunner
     {
         try
         {
-            int progress = 0; int maximum = 0;
-            ReportProgress(progress, maximum);
+            ReportProgress(0, 0);
 
             if (!document.IsVisible)
             {
@@ -318,8 +317,7 @@ internal class UpdateRunner
 
     private bool ExtractPackage()
     {
-        var message = ResourceStringLoader.LookupString(48888);
-        ReportStatus(message);
+        ReportStatus(ResourceStringLoader.LookupString(48888));
 
         ArchiveExtractor extractor = new ArchiveExtractor(package, new Action<int>(ReportPercent));
         if (extractor.Extract())

@@ -16,7 +16,7 @@ internal class SignupRequest
 
 	private LoginDialog dispatcher;
 
-	private Action<SignupRequest.SubmitResult, SignupRequest> callback;
+	private Action<SubmitResult, SignupRequest> callback;
 
 	internal static SignupRequest Create()
 	{
@@ -42,39 +42,39 @@ internal class SignupRequest
 		return this.phoneNumber;
 	}
 
-	internal SignupRequest WithUserName(string e)
+	internal SignupRequest WithUserName(string value)
 	{
-		this.userName = e;
+		this.userName = value;
 		return this;
 	}
 
-	internal SignupRequest WithPassword(string e)
+	internal SignupRequest WithPassword(string value)
 	{
-		this.password = e;
+		this.password = value;
 		return this;
 	}
 
-	internal SignupRequest WithPhoneNumber(string e)
+	internal SignupRequest WithPhoneNumber(string value)
 	{
-		this.phoneNumber = e;
+		this.phoneNumber = value;
 		return this;
 	}
 
-	internal SignupRequest WithServer(Section e)
+	internal SignupRequest WithServer(Section value)
 	{
-		this.server = e;
+		this.server = value;
 		return this;
 	}
 
-	internal SignupRequest WithDispatcher(LoginDialog e)
+	internal SignupRequest WithDispatcher(LoginDialog value)
 	{
-		this.dispatcher = e;
+		this.dispatcher = value;
 		return this;
 	}
 
-	internal SignupRequest WithCallback(Action<SignupRequest.SubmitResult, SignupRequest> e)
+	internal SignupRequest WithCallback(Action<SubmitResult, SignupRequest> value)
 	{
-		this.callback = e;
+		this.callback = value;
 		return this;
 	}
 
@@ -109,15 +109,15 @@ internal class SignupRequest
 		return true;
 	}
 
-	private void Send(object e)
+	private void Send(object state)
 	{
-		Dictionary<string, string> dictionary = null;
-		JObject jobject = null;
-		SignupRequest.SubmitResult result = SignupRequest.SubmitResult.Unknown;
+		Dictionary<string, string> parameters = null;
+		JObject response = null;
+		SubmitResult result = SubmitResult.Unknown;
 		try
 		{
 			new PageFetcher();
-			dictionary = new Dictionary<string, string>
+			parameters = new Dictionary<string, string>
 			{
 				{
 					ResourceStringLoader.LookupString(47289),
@@ -132,32 +132,32 @@ internal class SignupRequest
 					HttpUtility.UrlEncode(this.phoneNumber)
 				}
 			};
-			jobject = RequestSigner.SendRequest(this.server.Name, ResourceStringLoader.LookupString(47952), dictionary);
-			if (jobject == null)
+			response = RequestSigner.SendRequest(this.server.Name, ResourceStringLoader.LookupString(47952), parameters);
+			if (response == null)
 			{
 				// A null reply means there is nothing to map, so the outcome is Pending rather
 				// than Failure.
-				result = SignupRequest.SubmitResult.Pending;
+				result = SubmitResult.Pending;
 			}
 			else
 			{
 				// If the reply lacks this key, the indexer yields null and ToString throws. The
 				// catch then logs the reply body and reports Failure.
-				result = this.ParseResult(jobject[ResourceStringLoader.LookupString(47936)].ToString());
+				result = this.ParseResult(response[ResourceStringLoader.LookupString(47936)].ToString());
 			}
 		}
-		catch (Exception ex)
+		catch (Exception exception)
 		{
-			if (jobject == null)
+			if (response == null)
 			{
 				Logger.GetInstance().LogError(ResourceStringLoader.LookupString(47948));
 			}
 			else
 			{
-				Logger.GetInstance().LogError(string.Format(ResourceStringLoader.LookupString(47975), jobject.ToString()));
+				Logger.GetInstance().LogError(string.Format(ResourceStringLoader.LookupString(47975), response.ToString()));
 			}
-			Logger.GetInstance().LogException(ex);
-			result = SignupRequest.SubmitResult.Failure;
+			Logger.GetInstance().LogException(exception);
+			result = SubmitResult.Failure;
 		}
 		// Runs on the pool thread on every path, so the callback always arrives at least one
 		// second after the request ends.
@@ -165,45 +165,45 @@ internal class SignupRequest
 		this.RaiseCallback(result);
 	}
 
-	private SignupRequest.SubmitResult ParseResult(string e)
+	private SubmitResult ParseResult(string status)
 	{
-		if (e == ResourceStringLoader.LookupString(47882))
+		if (status == ResourceStringLoader.LookupString(47882))
 		{
-			return SignupRequest.SubmitResult.Success;
+			return SubmitResult.Success;
 		}
-		if (e == ResourceStringLoader.LookupString(47920))
+		if (status == ResourceStringLoader.LookupString(47920))
 		{
-			return SignupRequest.SubmitResult.Duplicate;
+			return SubmitResult.Duplicate;
 		}
-		if (e == ResourceStringLoader.LookupString(47914))
+		if (status == ResourceStringLoader.LookupString(47914))
 		{
-			return SignupRequest.SubmitResult.Invalid;
+			return SubmitResult.Invalid;
 		}
-		if (e == ResourceStringLoader.LookupString(48065))
+		if (status == ResourceStringLoader.LookupString(48065))
 		{
-			return SignupRequest.SubmitResult.NotFound;
+			return SubmitResult.NotFound;
 		}
-		if (e == ResourceStringLoader.LookupString(48078))
+		if (status == ResourceStringLoader.LookupString(48078))
 		{
-			return SignupRequest.SubmitResult.Expired;
+			return SubmitResult.Expired;
 		}
-		if (e == ResourceStringLoader.LookupString(48125))
+		if (status == ResourceStringLoader.LookupString(48125))
 		{
-			return SignupRequest.SubmitResult.Locked;
+			return SubmitResult.Locked;
 		}
 		// Any code not listed above, including a changed server reply, falls through to Unknown.
-		return SignupRequest.SubmitResult.Unknown;
+		return SubmitResult.Unknown;
 	}
 
-	private void RaiseCallback(SignupRequest.SubmitResult e)
+	private void RaiseCallback(SubmitResult result)
 	{
 		if (this.callback != null)
 		{
 			// Marshals onto the dialog's thread and blocks this pool thread until the callback
 			// returns. With no callback set, the outcome is dropped.
-			this.dispatcher.Invoke(new Action<SignupRequest.SubmitResult, SignupRequest>(this.callback.Invoke), new object[]
+			this.dispatcher.Invoke(new Action<SubmitResult, SignupRequest>(this.callback.Invoke), new object[]
 			{
-				e,
+				result,
 				this
 			});
 		}
@@ -216,11 +216,10 @@ internal class SignupRequest
 			ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(48106), this.dispatcher);
 			return false;
 		}
-		string text = this.phoneNumber;
 		int num = 0;
-		while (num < text.Length)
+		while (num < this.phoneNumber.Length)
 		{
-			char c = text[num];
+			char c = this.phoneNumber[num];
 			// char.IsDigit also accepts non-ASCII decimal digits. "12-34" passes, "+1" fails.
 			if (!char.IsDigit(c) && c != '-')
 			{
@@ -240,12 +239,12 @@ internal class SignupRequest
 			return false;
 		}
 		// Both bounds are inclusive and are passed into the message text.
-		if (AppResources.Padding > this.userName.Length || AppResources.Margin < this.userName.Length)
+		if (AppResources.MinLength > this.userName.Length || AppResources.MaxLength < this.userName.Length)
 		{
-			ProcessRegistry.GetInstance().ShowErrorOnForm(string.Format(ResourceStringLoader.LookupString(47721), AppResources.Padding, AppResources.Margin), this.dispatcher);
+			ProcessRegistry.GetInstance().ShowErrorOnForm(string.Format(ResourceStringLoader.LookupString(47721), AppResources.MinLength, AppResources.MaxLength), this.dispatcher);
 			return false;
 		}
-		if (SignupRequest.HasNonHangul(this.userName))
+		if (HasHangul(this.userName))
 		{
 			ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(47656), this.dispatcher);
 			return false;
@@ -260,12 +259,12 @@ internal class SignupRequest
 			ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(47866), this.dispatcher);
 			return false;
 		}
-		if (AppResources.Padding > this.password.Length || AppResources.Margin < this.password.Length)
+		if (AppResources.MinLength > this.password.Length || AppResources.MaxLength < this.password.Length)
 		{
-			ProcessRegistry.GetInstance().ShowErrorOnForm(string.Format(ResourceStringLoader.LookupString(47774), AppResources.Padding, AppResources.Margin), this.dispatcher);
+			ProcessRegistry.GetInstance().ShowErrorOnForm(string.Format(ResourceStringLoader.LookupString(47774), AppResources.MinLength, AppResources.MaxLength), this.dispatcher);
 			return false;
 		}
-		if (SignupRequest.HasNonHangul(this.password))
+		if (HasHangul(this.password))
 		{
 			ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(48451), this.dispatcher);
 			return false;
@@ -276,24 +275,24 @@ internal class SignupRequest
 	/// <summary>
 	/// Unicode Hangul Syllables (0xAC00–0xD7AF) and Hangul Compatibility Jamo (0x3130–0x318F).
 	/// </summary>
-	internal static bool IsHangulChar(char e)
+	internal static bool IsHangulChar(char character)
 	{
-		if (e >= 44032 && e <= 55215)
+		if (character >= 44032 && character <= 55215)
 		{
 			return true;
 		}
-		return e >= 12592 && e <= 12687;
+		return character >= 12592 && character <= 12687;
 	}
 
 	/// <summary>
 	/// Returns true as soon as any character is Hangul, so a true result rejects the name or
 	/// password.
 	/// </summary>
-	internal static bool HasNonHangul(string e)
+	internal static bool HasHangul(string text)
 	{
-		for (int num = 0; num < e.Length; num++)
+		for (int index = 0; index < text.Length; index++)
 		{
-			if (SignupRequest.IsHangulChar(e[num]))
+			if (IsHangulChar(text[index]))
 			{
 				return true;
 			}

@@ -126,8 +126,8 @@ public class PackingTests : IDisposable
     public void ANameLongerThanTheModesLimitIsLeftAlone()
     {
         string folder = AppResources.ServiceNames[0];
-        string longest = new string('a', AppResources.Width - 4) + ".txt";
-        string tooLong = new string('b', AppResources.Width - 3) + ".txt";
+        string longest = new string('a', AppResources.MaxFileNameLength - 4) + ".txt";
+        string tooLong = new string('b', AppResources.MaxFileNameLength - 3) + ".txt";
         TestSupport.Write(Path.Combine(folder, longest), "fits");
         TestSupport.Write(Path.Combine(folder, tooLong), "too long");
 
