@@ -2,8 +2,8 @@ using System;
 using System.Windows.Forms;
 
 /// <summary>
-/// Base of every form: borderless, since the forms draw their own title bars. IsLocked() is true
-/// while input is open.
+/// Base of every form: borderless, since the forms draw their own title bars. IsInputOpen()
+/// is true while input is open.
 /// </summary>
 internal class BusyForm : Form
 {
@@ -18,18 +18,18 @@ internal class BusyForm : Form
         FormClosing += new FormClosingEventHandler(BusyForm_FormClosing);
     }
 
-    internal bool IsLocked()
+    internal bool IsInputOpen()
     {
         return inputOpen;
     }
 
-    internal void SetLocked(bool open)
+    internal void SetInputOpen(bool open)
     {
         inputOpen = open;
-        OnLockChanged(open);
+        OnInputOpenChanged(open);
     }
 
-    protected virtual void OnLockChanged(bool open)
+    protected virtual void OnInputOpenChanged(bool open)
     {
     }
 

@@ -8,20 +8,20 @@ using ZalvaRex.UI.Controls.ComboBox;
 
 internal class LoginDialog : OverlayForm
 {
-    private ObrotorButton stv_follow_create;
-    private ObrotorEffectedTextBox stv_follow_token;
-    private ObrotorEffectedTextBox stv_follow_id;
-    private ObrotorEffectedTextBox stv_follow_name;
+    private ObrotorButton createButton;
+    private ObrotorEffectedTextBox phoneNumberBox;
+    private ObrotorEffectedTextBox passwordBox;
+    private ObrotorEffectedTextBox userNameBox;
     private Label label1;
-    private ObrotorComboBox stv_follow_lang;
-    private Label stv_follow_faq_token;
-    private Label stv_follow_faq_id;
-    private Label stv_follow_info;
-    private ObrotorWaitProgress stv_follow_progress;
-    private Panel stv_follow_panel;
-    private List<Section> stv_follow_langs;
-    private string haizi;
-    private string t_uid;
+    private ObrotorComboBox serverComboBox;
+    private Label phoneNumberHelpLabel;
+    private Label passwordHelpLabel;
+    private Label statusLabel;
+    private ObrotorWaitProgress waitProgress;
+    private Panel contentPanel;
+    private List<Section> servers;
+    private string userName;
+    private string password;
 
     internal LoginDialog(BusyForm owner) : base(owner)
     {
@@ -30,113 +30,113 @@ internal class LoginDialog : OverlayForm
         {
             owner.EnsureOverlay().TrackForm(this);
         }
-        stv_follow_create.MouseDown += new MouseEventHandler(on_evt_MouseDown);
-        stv_follow_name.TextKeyDown += new KeyEventHandler(stv_follow_name_KeyDown);
-        stv_follow_name.TextPreviewKeyDown += new PreviewKeyDownEventHandler(stv_follow_name_PreviewKeyDown);
-        stv_follow_id.TextKeyDown += new KeyEventHandler(stv_follow_id_KeyDown);
-        stv_follow_id.TextPreviewKeyDown += new PreviewKeyDownEventHandler(stv_follow_id_PreviewKeyDown);
-        stv_follow_token.TextKeyDown += new KeyEventHandler(stv_follow_token_KeyDown);
-        stv_follow_langs = Section.Load();
-        stv_follow_lang.AddItem("Server");
-        foreach (Section section in stv_follow_langs)
+        createButton.MouseDown += new MouseEventHandler(createButton_MouseDown);
+        userNameBox.TextKeyDown += new KeyEventHandler(userNameBox_KeyDown);
+        userNameBox.TextPreviewKeyDown += new PreviewKeyDownEventHandler(userNameBox_PreviewKeyDown);
+        passwordBox.TextKeyDown += new KeyEventHandler(passwordBox_KeyDown);
+        passwordBox.TextPreviewKeyDown += new PreviewKeyDownEventHandler(passwordBox_PreviewKeyDown);
+        phoneNumberBox.TextKeyDown += new KeyEventHandler(phoneNumberBox_KeyDown);
+        servers = Section.Load();
+        serverComboBox.AddItem("Server");
+        foreach (Section section in servers)
         {
-            stv_follow_lang.AddItem(section.Name);
+            serverComboBox.AddItem(section.Name);
         }
     }
 
     private void InitializeComponent()
     {
         var componentResourceManager = new ComponentResourceManager(typeof (LoginDialog));
-        stv_follow_panel = new Panel();
-        stv_follow_progress = new ObrotorWaitProgress();
-        stv_follow_info = new Label();
-        stv_follow_faq_token = new Label();
-        stv_follow_faq_id = new Label();
-        stv_follow_lang = new ObrotorComboBox();
+        contentPanel = new Panel();
+        waitProgress = new ObrotorWaitProgress();
+        statusLabel = new Label();
+        phoneNumberHelpLabel = new Label();
+        passwordHelpLabel = new Label();
+        serverComboBox = new ObrotorComboBox();
         label1 = new Label();
-        stv_follow_create = new ObrotorButton();
-        stv_follow_token = new ObrotorEffectedTextBox();
-        stv_follow_id = new ObrotorEffectedTextBox();
-        stv_follow_name = new ObrotorEffectedTextBox();
+        createButton = new ObrotorButton();
+        phoneNumberBox = new ObrotorEffectedTextBox();
+        passwordBox = new ObrotorEffectedTextBox();
+        userNameBox = new ObrotorEffectedTextBox();
         OverlayPanel.SuspendLayout();
-        stv_follow_panel.SuspendLayout();
+        contentPanel.SuspendLayout();
         SuspendLayout();
-        OverlayPanel.Controls.Add(stv_follow_panel);
+        OverlayPanel.Controls.Add(contentPanel);
         OverlayPanel.Size = new Size(809, 503);
-        stv_follow_panel.BackColor = Color.FromArgb(39, 43, 52);
-        stv_follow_panel.Controls.Add(stv_follow_progress);
-        stv_follow_panel.Controls.Add(stv_follow_info);
-        stv_follow_panel.Controls.Add(stv_follow_faq_token);
-        stv_follow_panel.Controls.Add(stv_follow_faq_id);
-        stv_follow_panel.Controls.Add(stv_follow_lang);
-        stv_follow_panel.Controls.Add(label1);
-        stv_follow_panel.Controls.Add(stv_follow_create);
-        stv_follow_panel.Controls.Add(stv_follow_token);
-        stv_follow_panel.Controls.Add(stv_follow_id);
-        stv_follow_panel.Controls.Add(stv_follow_name);
-        stv_follow_panel.Location = new Point(254, 56);
-        stv_follow_panel.Name = ResourceStringLoader.LookupString(40122);
-        stv_follow_panel.Size = new Size(321, 408);
-        stv_follow_panel.TabIndex = 8;
-        stv_follow_progress.BackColor = Color.Transparent;
-        stv_follow_progress.Dock = DockStyle.Bottom;
-        stv_follow_progress.Font = new Font(ResourceStringLoader.LookupString(40011), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 129);
-        stv_follow_progress.Location = new Point(0, 321);
-        stv_follow_progress.Name = ResourceStringLoader.LookupString(40143);
-        stv_follow_progress.ProcessImageLeft = 138;
-        stv_follow_progress.ProcessImageTop = 0;
-        stv_follow_progress.ProgressImage = (Bitmap) componentResourceManager.GetObject(ResourceStringLoader.LookupString(40184));
-        stv_follow_progress.ProgressSliceWidth = 43;
-        stv_follow_progress.ProgressUpdateInterval = 10;
-        stv_follow_progress.Size = new Size(321, 43);
-        stv_follow_progress.TabIndex = 18;
-        stv_follow_info.BackColor = Color.Transparent;
-        stv_follow_info.Dock = DockStyle.Bottom;
-        stv_follow_info.Font = new Font(ResourceStringLoader.LookupString(40011), 9.75f, FontStyle.Regular, GraphicsUnit.Point, 129);
-        stv_follow_info.ForeColor = Color.FromArgb(215, 176, 165);
-        stv_follow_info.Location = new Point(0, 364);
-        stv_follow_info.Name = ResourceStringLoader.LookupString(39973);
-        stv_follow_info.Size = new Size(321, 44);
-        stv_follow_info.TabIndex = 17;
-        stv_follow_info.Text = ResourceStringLoader.LookupString(40145);
-        stv_follow_info.TextAlign = ContentAlignment.MiddleCenter;
-        stv_follow_faq_token.Font = new Font(ResourceStringLoader.LookupString(40011), 9.75f, FontStyle.Regular, GraphicsUnit.Point, 129);
-        stv_follow_faq_token.ForeColor = Color.FromArgb(129, 144, 166);
-        stv_follow_faq_token.Location = new Point(16, 238);
-        stv_follow_faq_token.Name = ResourceStringLoader.LookupString(40908);
-        stv_follow_faq_token.Size = new Size(294, 17);
-        stv_follow_faq_token.TabIndex = 15;
-        stv_follow_faq_token.Text = ResourceStringLoader.LookupString(40947);
-        stv_follow_faq_token.TextAlign = ContentAlignment.MiddleLeft;
-        stv_follow_faq_id.Font = new Font(ResourceStringLoader.LookupString(40011), 9.75f, FontStyle.Regular, GraphicsUnit.Point, 129);
-        stv_follow_faq_id.ForeColor = Color.FromArgb(129, 144, 166);
-        stv_follow_faq_id.Location = new Point(16, 213);
-        stv_follow_faq_id.Name = ResourceStringLoader.LookupString(40109);
-        stv_follow_faq_id.Size = new Size(294, 17);
-        stv_follow_faq_id.TabIndex = 14;
-        stv_follow_faq_id.Text = ResourceStringLoader.LookupString(40788);
-        stv_follow_faq_id.TextAlign = ContentAlignment.MiddleLeft;
-        stv_follow_lang.ArrowDisabledImage = (Bitmap) componentResourceManager.GetObject(ResourceStringLoader.LookupString(40723));
-        stv_follow_lang.ArrowImage = (Bitmap) componentResourceManager.GetObject(ResourceStringLoader.LookupString(40753));
-        stv_follow_lang.ArrowLeft = 58;
-        stv_follow_lang.ArrowSliceWidth = 9;
-        stv_follow_lang.ArrowTop = 12;
-        stv_follow_lang.ArrowUpdateInterval = 10;
-        stv_follow_lang.BackColor = Color.Transparent;
-        stv_follow_lang.Cursor = Cursors.Hand;
-        stv_follow_lang.Font = new Font(ResourceStringLoader.LookupString(40011), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 129);
-        stv_follow_lang.ItemBackColor = Color.FromArgb(32, 35, 44);
-        stv_follow_lang.ItemFont = new Font(ResourceStringLoader.LookupString(40011), 9f, FontStyle.Bold, GraphicsUnit.Point, 129);
-        stv_follow_lang.ItemForeColor = Color.FromArgb(134, 152, 172);
-        stv_follow_lang.ItemHeight = 30;
-        stv_follow_lang.ItemSelectedForeColor = Color.FromArgb(77, 163, 207);
-        stv_follow_lang.ItemShownInterval = 10;
-        stv_follow_lang.LineColor = Color.FromArgb(57, 65, 79);
-        stv_follow_lang.LineHeight = 1;
-        stv_follow_lang.Location = new Point(172, 10);
-        stv_follow_lang.Name = ResourceStringLoader.LookupString(40890);
-        stv_follow_lang.Size = new Size(69, 30);
-        stv_follow_lang.TabIndex = 13;
+        contentPanel.BackColor = Color.FromArgb(39, 43, 52);
+        contentPanel.Controls.Add(waitProgress);
+        contentPanel.Controls.Add(statusLabel);
+        contentPanel.Controls.Add(phoneNumberHelpLabel);
+        contentPanel.Controls.Add(passwordHelpLabel);
+        contentPanel.Controls.Add(serverComboBox);
+        contentPanel.Controls.Add(label1);
+        contentPanel.Controls.Add(createButton);
+        contentPanel.Controls.Add(phoneNumberBox);
+        contentPanel.Controls.Add(passwordBox);
+        contentPanel.Controls.Add(userNameBox);
+        contentPanel.Location = new Point(254, 56);
+        contentPanel.Name = ResourceStringLoader.LookupString(40122);
+        contentPanel.Size = new Size(321, 408);
+        contentPanel.TabIndex = 8;
+        waitProgress.BackColor = Color.Transparent;
+        waitProgress.Dock = DockStyle.Bottom;
+        waitProgress.Font = new Font(ResourceStringLoader.LookupString(40011), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 129);
+        waitProgress.Location = new Point(0, 321);
+        waitProgress.Name = ResourceStringLoader.LookupString(40143);
+        waitProgress.ProcessImageLeft = 138;
+        waitProgress.ProcessImageTop = 0;
+        waitProgress.ProgressImage = (Bitmap) componentResourceManager.GetObject(ResourceStringLoader.LookupString(40184));
+        waitProgress.ProgressSliceWidth = 43;
+        waitProgress.ProgressUpdateInterval = 10;
+        waitProgress.Size = new Size(321, 43);
+        waitProgress.TabIndex = 18;
+        statusLabel.BackColor = Color.Transparent;
+        statusLabel.Dock = DockStyle.Bottom;
+        statusLabel.Font = new Font(ResourceStringLoader.LookupString(40011), 9.75f, FontStyle.Regular, GraphicsUnit.Point, 129);
+        statusLabel.ForeColor = Color.FromArgb(215, 176, 165);
+        statusLabel.Location = new Point(0, 364);
+        statusLabel.Name = ResourceStringLoader.LookupString(39973);
+        statusLabel.Size = new Size(321, 44);
+        statusLabel.TabIndex = 17;
+        statusLabel.Text = ResourceStringLoader.LookupString(40145);
+        statusLabel.TextAlign = ContentAlignment.MiddleCenter;
+        phoneNumberHelpLabel.Font = new Font(ResourceStringLoader.LookupString(40011), 9.75f, FontStyle.Regular, GraphicsUnit.Point, 129);
+        phoneNumberHelpLabel.ForeColor = Color.FromArgb(129, 144, 166);
+        phoneNumberHelpLabel.Location = new Point(16, 238);
+        phoneNumberHelpLabel.Name = ResourceStringLoader.LookupString(40908);
+        phoneNumberHelpLabel.Size = new Size(294, 17);
+        phoneNumberHelpLabel.TabIndex = 15;
+        phoneNumberHelpLabel.Text = ResourceStringLoader.LookupString(40947);
+        phoneNumberHelpLabel.TextAlign = ContentAlignment.MiddleLeft;
+        passwordHelpLabel.Font = new Font(ResourceStringLoader.LookupString(40011), 9.75f, FontStyle.Regular, GraphicsUnit.Point, 129);
+        passwordHelpLabel.ForeColor = Color.FromArgb(129, 144, 166);
+        passwordHelpLabel.Location = new Point(16, 213);
+        passwordHelpLabel.Name = ResourceStringLoader.LookupString(40109);
+        passwordHelpLabel.Size = new Size(294, 17);
+        passwordHelpLabel.TabIndex = 14;
+        passwordHelpLabel.Text = ResourceStringLoader.LookupString(40788);
+        passwordHelpLabel.TextAlign = ContentAlignment.MiddleLeft;
+        serverComboBox.ArrowDisabledImage = (Bitmap) componentResourceManager.GetObject(ResourceStringLoader.LookupString(40723));
+        serverComboBox.ArrowImage = (Bitmap) componentResourceManager.GetObject(ResourceStringLoader.LookupString(40753));
+        serverComboBox.ArrowLeft = 58;
+        serverComboBox.ArrowSliceWidth = 9;
+        serverComboBox.ArrowTop = 12;
+        serverComboBox.ArrowUpdateInterval = 10;
+        serverComboBox.BackColor = Color.Transparent;
+        serverComboBox.Cursor = Cursors.Hand;
+        serverComboBox.Font = new Font(ResourceStringLoader.LookupString(40011), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 129);
+        serverComboBox.ItemBackColor = Color.FromArgb(32, 35, 44);
+        serverComboBox.ItemFont = new Font(ResourceStringLoader.LookupString(40011), 9f, FontStyle.Bold, GraphicsUnit.Point, 129);
+        serverComboBox.ItemForeColor = Color.FromArgb(134, 152, 172);
+        serverComboBox.ItemHeight = 30;
+        serverComboBox.ItemSelectedForeColor = Color.FromArgb(77, 163, 207);
+        serverComboBox.ItemShownInterval = 10;
+        serverComboBox.LineColor = Color.FromArgb(57, 65, 79);
+        serverComboBox.LineHeight = 1;
+        serverComboBox.Location = new Point(172, 10);
+        serverComboBox.Name = ResourceStringLoader.LookupString(40890);
+        serverComboBox.Size = new Size(69, 30);
+        serverComboBox.TabIndex = 13;
         label1.Font = new Font(ResourceStringLoader.LookupString(40011), 9.75f, FontStyle.Bold, GraphicsUnit.Point, 129);
         label1.ForeColor = Color.White;
         label1.Location = new Point(10, 12);
@@ -145,110 +145,110 @@ internal class LoginDialog : OverlayForm
         label1.TabIndex = 12;
         label1.Text = ResourceStringLoader.LookupString(40022);
         label1.TextAlign = ContentAlignment.MiddleLeft;
-        stv_follow_create.BackColor = Color.Transparent;
-        stv_follow_create.BaseImage = (Bitmap) componentResourceManager.GetObject(ResourceStringLoader.LookupString(40046));
-        stv_follow_create.Cursor = Cursors.Hand;
-        stv_follow_create.DisabledImage = (Bitmap) componentResourceManager.GetObject(ResourceStringLoader.LookupString(39938));
-        stv_follow_create.Font = new Font(ResourceStringLoader.LookupString(40011), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 129);
-        stv_follow_create.HoverImage = (Bitmap) componentResourceManager.GetObject(ResourceStringLoader.LookupString(40057));
-        stv_follow_create.ImageLeft = 0;
-        stv_follow_create.ImageTop = 0;
-        stv_follow_create.Location = new Point(10, 266);
-        stv_follow_create.Name = ResourceStringLoader.LookupString(40089);
-        stv_follow_create.Size = new Size(300, 50);
-        stv_follow_create.TabIndex = 11;
-        stv_follow_token.BackColor = Color.FromArgb(32, 35, 44);
-        stv_follow_token.BaseColor = Color.FromArgb(32, 35, 44);
-        stv_follow_token.Cursor = Cursors.IBeam;
-        stv_follow_token.Font = new Font(ResourceStringLoader.LookupString(40011), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 129);
-        stv_follow_token.HintText = ResourceStringLoader.LookupString(40067);
-        stv_follow_token.HoverColor = Color.FromArgb(25, 27, 39);
-        stv_follow_token.HoverImage = null;
-        stv_follow_token.Location = new Point(10, 154);
-        stv_follow_token.Message = "";
-        stv_follow_token.MessageColor = Color.White;
-        stv_follow_token.MessageFont = new Font(ResourceStringLoader.LookupString(40011), 9.75f, FontStyle.Regular, GraphicsUnit.Point, 129);
-        stv_follow_token.Name = ResourceStringLoader.LookupString(40112);
-        stv_follow_token.Padding = new Padding(1);
-        stv_follow_token.PaddingBottom = 15;
-        stv_follow_token.PaddingLeft = 15;
-        stv_follow_token.PaddingRight = 15;
-        stv_follow_token.PaddingTop = 15;
-        stv_follow_token.Size = new Size(300, 50);
-        stv_follow_token.TabIndex = 10;
-        stv_follow_token.UsePasswordChar = false;
-        stv_follow_id.BackColor = Color.FromArgb(32, 35, 44);
-        stv_follow_id.BaseColor = Color.FromArgb(32, 35, 44);
-        stv_follow_id.Cursor = Cursors.IBeam;
-        stv_follow_id.Font = new Font(ResourceStringLoader.LookupString(40011), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 129);
-        stv_follow_id.HintText = ResourceStringLoader.LookupString(40845);
-        stv_follow_id.HoverColor = Color.FromArgb(25, 27, 39);
-        stv_follow_id.HoverImage = (Bitmap) componentResourceManager.GetObject(ResourceStringLoader.LookupString(40743));
-        stv_follow_id.Location = new Point(10, 100);
-        stv_follow_id.Message = "";
-        stv_follow_id.MessageColor = Color.White;
-        stv_follow_id.MessageFont = new Font(ResourceStringLoader.LookupString(40011), 9.75f, FontStyle.Regular, GraphicsUnit.Point, 129);
-        stv_follow_id.Name = ResourceStringLoader.LookupString(40927);
-        stv_follow_id.Padding = new Padding(1);
-        stv_follow_id.PaddingBottom = 15;
-        stv_follow_id.PaddingLeft = 15;
-        stv_follow_id.PaddingRight = 15;
-        stv_follow_id.PaddingTop = 15;
-        stv_follow_id.Size = new Size(300, 50);
-        stv_follow_id.TabIndex = 9;
-        stv_follow_id.UsePasswordChar = true;
-        stv_follow_name.BackColor = Color.FromArgb(32, 35, 44);
-        stv_follow_name.BaseColor = Color.FromArgb(32, 35, 44);
-        stv_follow_name.Cursor = Cursors.IBeam;
-        stv_follow_name.Font = new Font(ResourceStringLoader.LookupString(40011), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 129);
-        stv_follow_name.HintText = ResourceStringLoader.LookupString(40175);
-        stv_follow_name.HoverColor = Color.FromArgb(25, 27, 39);
-        stv_follow_name.HoverImage = null;
-        stv_follow_name.Location = new Point(10, 46);
-        stv_follow_name.Message = "";
-        stv_follow_name.MessageColor = Color.White;
-        stv_follow_name.MessageFont = new Font(ResourceStringLoader.LookupString(40011), 9.75f, FontStyle.Regular, GraphicsUnit.Point, 129);
-        stv_follow_name.Name = ResourceStringLoader.LookupString(40097);
-        stv_follow_name.Padding = new Padding(1);
-        stv_follow_name.PaddingBottom = 15;
-        stv_follow_name.PaddingLeft = 15;
-        stv_follow_name.PaddingRight = 15;
-        stv_follow_name.PaddingTop = 15;
-        stv_follow_name.Size = new Size(300, 50);
-        stv_follow_name.TabIndex = 8;
-        stv_follow_name.UsePasswordChar = false;
+        createButton.BackColor = Color.Transparent;
+        createButton.BaseImage = (Bitmap) componentResourceManager.GetObject(ResourceStringLoader.LookupString(40046));
+        createButton.Cursor = Cursors.Hand;
+        createButton.DisabledImage = (Bitmap) componentResourceManager.GetObject(ResourceStringLoader.LookupString(39938));
+        createButton.Font = new Font(ResourceStringLoader.LookupString(40011), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 129);
+        createButton.HoverImage = (Bitmap) componentResourceManager.GetObject(ResourceStringLoader.LookupString(40057));
+        createButton.ImageLeft = 0;
+        createButton.ImageTop = 0;
+        createButton.Location = new Point(10, 266);
+        createButton.Name = ResourceStringLoader.LookupString(40089);
+        createButton.Size = new Size(300, 50);
+        createButton.TabIndex = 11;
+        phoneNumberBox.BackColor = Color.FromArgb(32, 35, 44);
+        phoneNumberBox.BaseColor = Color.FromArgb(32, 35, 44);
+        phoneNumberBox.Cursor = Cursors.IBeam;
+        phoneNumberBox.Font = new Font(ResourceStringLoader.LookupString(40011), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 129);
+        phoneNumberBox.HintText = ResourceStringLoader.LookupString(40067);
+        phoneNumberBox.HoverColor = Color.FromArgb(25, 27, 39);
+        phoneNumberBox.HoverImage = null;
+        phoneNumberBox.Location = new Point(10, 154);
+        phoneNumberBox.Message = "";
+        phoneNumberBox.MessageColor = Color.White;
+        phoneNumberBox.MessageFont = new Font(ResourceStringLoader.LookupString(40011), 9.75f, FontStyle.Regular, GraphicsUnit.Point, 129);
+        phoneNumberBox.Name = ResourceStringLoader.LookupString(40112);
+        phoneNumberBox.Padding = new Padding(1);
+        phoneNumberBox.PaddingBottom = 15;
+        phoneNumberBox.PaddingLeft = 15;
+        phoneNumberBox.PaddingRight = 15;
+        phoneNumberBox.PaddingTop = 15;
+        phoneNumberBox.Size = new Size(300, 50);
+        phoneNumberBox.TabIndex = 10;
+        phoneNumberBox.UsePasswordChar = false;
+        passwordBox.BackColor = Color.FromArgb(32, 35, 44);
+        passwordBox.BaseColor = Color.FromArgb(32, 35, 44);
+        passwordBox.Cursor = Cursors.IBeam;
+        passwordBox.Font = new Font(ResourceStringLoader.LookupString(40011), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 129);
+        passwordBox.HintText = ResourceStringLoader.LookupString(40845);
+        passwordBox.HoverColor = Color.FromArgb(25, 27, 39);
+        passwordBox.HoverImage = (Bitmap) componentResourceManager.GetObject(ResourceStringLoader.LookupString(40743));
+        passwordBox.Location = new Point(10, 100);
+        passwordBox.Message = "";
+        passwordBox.MessageColor = Color.White;
+        passwordBox.MessageFont = new Font(ResourceStringLoader.LookupString(40011), 9.75f, FontStyle.Regular, GraphicsUnit.Point, 129);
+        passwordBox.Name = ResourceStringLoader.LookupString(40927);
+        passwordBox.Padding = new Padding(1);
+        passwordBox.PaddingBottom = 15;
+        passwordBox.PaddingLeft = 15;
+        passwordBox.PaddingRight = 15;
+        passwordBox.PaddingTop = 15;
+        passwordBox.Size = new Size(300, 50);
+        passwordBox.TabIndex = 9;
+        passwordBox.UsePasswordChar = true;
+        userNameBox.BackColor = Color.FromArgb(32, 35, 44);
+        userNameBox.BaseColor = Color.FromArgb(32, 35, 44);
+        userNameBox.Cursor = Cursors.IBeam;
+        userNameBox.Font = new Font(ResourceStringLoader.LookupString(40011), 8.25f, FontStyle.Regular, GraphicsUnit.Point, 129);
+        userNameBox.HintText = ResourceStringLoader.LookupString(40175);
+        userNameBox.HoverColor = Color.FromArgb(25, 27, 39);
+        userNameBox.HoverImage = null;
+        userNameBox.Location = new Point(10, 46);
+        userNameBox.Message = "";
+        userNameBox.MessageColor = Color.White;
+        userNameBox.MessageFont = new Font(ResourceStringLoader.LookupString(40011), 9.75f, FontStyle.Regular, GraphicsUnit.Point, 129);
+        userNameBox.Name = ResourceStringLoader.LookupString(40097);
+        userNameBox.Padding = new Padding(1);
+        userNameBox.PaddingBottom = 15;
+        userNameBox.PaddingLeft = 15;
+        userNameBox.PaddingRight = 15;
+        userNameBox.PaddingTop = 15;
+        userNameBox.Size = new Size(300, 50);
+        userNameBox.TabIndex = 8;
+        userNameBox.UsePasswordChar = false;
         ClientSize = new Size(809, 503);
         Name = ResourceStringLoader.LookupString(40869);
         OverlayPanel.ResumeLayout(false);
-        stv_follow_panel.ResumeLayout(false);
+        contentPanel.ResumeLayout(false);
         ResumeLayout(false);
     }
 
     internal string GetFirstValue()
     {
-        return haizi;
+        return userName;
     }
 
     internal string GetSecondValue()
     {
-        return t_uid;
+        return password;
     }
 
     /// <summary>
     /// Runs when the signup request finishes. Success, Failure and Locked leave without calling
-    /// SetLocked(true), so the inputs stay locked while the form closes or the process exits. Every
-    /// other result re-enables input so the user can correct the entry.
+    /// SetInputOpen(true), so the inputs stay closed while the form closes or the process exits.
+    /// Every other result re-enables input so the user can correct the entry.
     /// </summary>
-    private void blur_back(SignupRequest.SubmitResult a, SignupRequest m)
+    private void OnSignupResult(SignupRequest.SubmitResult result, SignupRequest request)
     {
-        stv_follow_progress.StopProgress();
-        switch (a)
+        waitProgress.StopProgress();
+        switch (result)
         {
             case SignupRequest.SubmitResult.Success:
                 // These values are set only on Success. Until then GetFirstValue and
                 // GetSecondValue return null.
-                haizi = m.GetUserName();
-                t_uid = m.GetPassword();
+                userName = request.GetUserName();
+                password = request.GetPassword();
                 ProcessRegistry.GetInstance().ShowInfoOnForm(ResourceStringLoader.LookupString(40534), this);
                 DialogResult = DialogResult.OK;
                 Close();
@@ -266,115 +266,115 @@ internal class LoginDialog : OverlayForm
                 Environment.Exit(0);
                 return;
             case SignupRequest.SubmitResult.Invalid:
-                status_update(ResourceStringLoader.LookupString(40457));
+                SetStatus(ResourceStringLoader.LookupString(40457));
                 break;
             case SignupRequest.SubmitResult.NotFound:
-                status_update(ResourceStringLoader.LookupString(40697));
+                SetStatus(ResourceStringLoader.LookupString(40697));
                 break;
             case SignupRequest.SubmitResult.Expired:
-                status_update(ResourceStringLoader.LookupString(40581));
+                SetStatus(ResourceStringLoader.LookupString(40581));
                 break;
             case SignupRequest.SubmitResult.Duplicate:
-                status_update(ResourceStringLoader.LookupString(40612));
+                SetStatus(ResourceStringLoader.LookupString(40612));
                 break;
             case SignupRequest.SubmitResult.Unknown:
-                status_update(ResourceStringLoader.LookupString(33143));
+                SetStatus(ResourceStringLoader.LookupString(33143));
                 break;
         }
         // A result not listed in the switch also reaches this line, with no status text.
-        SetLocked(true);
+        SetInputOpen(true);
     }
 
-    protected override void OnLockChanged(bool nightmode)
+    protected override void OnInputOpenChanged(bool open)
     {
-        base.OnLockChanged(nightmode);
-        stv_follow_create.toggle_ui(nightmode);
-        stv_follow_name.toggle_ui(nightmode);
-        stv_follow_id.toggle_ui(nightmode);
-        stv_follow_token.toggle_ui(nightmode);
+        base.OnInputOpenChanged(open);
+        createButton.toggle_ui(open);
+        userNameBox.toggle_ui(open);
+        passwordBox.toggle_ui(open);
+        phoneNumberBox.toggle_ui(open);
     }
 
-    private void on_evt_MouseDown(object sender, MouseEventArgs e)
+    private void createButton_MouseDown(object sender, MouseEventArgs e)
     {
         if (e.Button != MouseButtons.Left)
             return;
-        follow_create();
+        SubmitSignup();
     }
 
     /// <summary>
     /// Index 0 of the combo box is not a server, so the server list is shifted by one. For example,
-    /// selected index 2 sends stv_follow_langs[1].
+    /// selected index 2 sends servers[1].
     /// </summary>
-    private void follow_create()
+    private void SubmitSignup()
     {
-        int i = stv_follow_lang.GetSelectedIndex();
+        int i = serverComboBox.GetSelectedIndex();
         if (i == 0)
         {
             ProcessRegistry.GetInstance().ShowErrorOnForm(ResourceStringLoader.LookupString(33077), this);
             return;
         }
-        // If SendAsync returns false, nothing is locked and no progress is started.
-        if (!SignupRequest.Create().WithUserName(stv_follow_name.Message).WithPassword(stv_follow_id.Message).WithPhoneNumber(stv_follow_token.Message).WithServer(stv_follow_langs[i - 1]).WithDispatcher(this).WithCallback(new Action<SignupRequest.SubmitResult, SignupRequest>(blur_back)).SendAsync())
+        // If SendAsync returns false, no input is closed and no progress is started.
+        if (!SignupRequest.Create().WithUserName(userNameBox.Message).WithPassword(passwordBox.Message).WithPhoneNumber(phoneNumberBox.Message).WithServer(servers[i - 1]).WithDispatcher(this).WithCallback(new Action<SignupRequest.SubmitResult, SignupRequest>(OnSignupResult)).SendAsync())
             return;
-        // The key handlers act only while IsLocked() is true, so they ignore input during the
+        // The key handlers act only while IsInputOpen() is true, so they ignore input during the
         // request.
-        SetLocked(false);
-        status_update(ResourceStringLoader.LookupString(33235));
-        stv_follow_progress.StartProgress();
+        SetInputOpen(false);
+        SetStatus(ResourceStringLoader.LookupString(33235));
+        waitProgress.StartProgress();
     }
 
     /// <summary>
     /// May be reached off the UI thread, so Invoke reruns it on the form's thread before the label
     /// is touched.
     /// </summary>
-    private void status_update(string message)
+    private void SetStatus(string message)
     {
         if (InvokeRequired)
         {
-            Invoke(new Action<string>(status_update), message);
+            Invoke(new Action<string>(SetStatus), message);
             return;
         }
-        stv_follow_info.Text = message;
+        statusLabel.Text = message;
     }
 
-    private void stv_follow_name_KeyDown(object sender, KeyEventArgs e)
+    private void userNameBox_KeyDown(object sender, KeyEventArgs e)
     {
-        if (!IsLocked())
+        if (!IsInputOpen())
             return;
         if (TextBoxKeyHelpers.IsPlainEnter(e) || TextBoxKeyHelpers.IsPlainTab(e))
-            stv_follow_id.FocusInput();
+            passwordBox.FocusInput();
     }
 
-    private void stv_follow_name_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+    private void userNameBox_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
     {
-        if (!IsLocked())
+        if (!IsInputOpen())
             return;
         if (TextBoxKeyHelpers.IsPlainTabPreview(e))
-            stv_follow_id.FocusInput();
+            passwordBox.FocusInput();
     }
 
-    private void stv_follow_id_KeyDown(object sender, KeyEventArgs e)
+    private void passwordBox_KeyDown(object sender, KeyEventArgs e)
     {
-        if (!IsLocked())
+        if (!IsInputOpen())
             return;
         if (TextBoxKeyHelpers.IsPlainEnter(e))
-            stv_follow_token.FocusInput();
+            phoneNumberBox.FocusInput();
     }
 
-    private void stv_follow_id_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+    private void passwordBox_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
     {
-        if (!IsLocked())
+        if (!IsInputOpen())
             return;
         if (TextBoxKeyHelpers.IsPlainTabPreview(e))
-            stv_follow_token.FocusInput();
+            phoneNumberBox.FocusInput();
     }
 
-    private void stv_follow_token_KeyDown(object sender, KeyEventArgs e)
+    private void phoneNumberBox_KeyDown(object sender, KeyEventArgs e)
     {
-        if (!IsLocked())
+        if (!IsInputOpen())
             return;
         // Enter in the last field submits, just as a left click on the create button does.
         if (TextBoxKeyHelpers.IsPlainEnter(e))
-            follow_create();
+            SubmitSignup();
     }
 }

@@ -105,9 +105,9 @@ internal class LoginForm : BusyForm
         ResumeLayout(false);
     }
 
-    protected override void OnLockChanged(bool open)
+    protected override void OnInputOpenChanged(bool open)
     {
-        base.OnLockChanged(open);
+        base.OnInputOpenChanged(open);
         userNameBox.toggle_ui(open);
         passwordBox.toggle_ui(open);
         serverComboBox.toggle_ui(open);
@@ -118,7 +118,7 @@ internal class LoginForm : BusyForm
 
     private void StartLogin()
     {
-        if (!IsLocked())
+        if (!IsInputOpen())
         {
             return;
         }
@@ -126,7 +126,7 @@ internal class LoginForm : BusyForm
         {
             return;
         }
-        SetLocked(false);
+        SetInputOpen(false);
         waitDialog = new WaitDialog2();
         waitDialog.StartPosition = FormStartPosition.Manual;
         waitDialog.Location = new Point(Left + (Width - waitDialog.Width) / 2, Top + (Height - waitDialog.Height) / 2);
@@ -136,7 +136,7 @@ internal class LoginForm : BusyForm
     private void OnLoginResult(LoginRequest.LoginResult result, LoginRequest request)
     {
         waitDialog.Close();
-        SetLocked(true);
+        SetInputOpen(true);
         if (result != LoginRequest.LoginResult.Succeeded)
         {
             ProcessRegistry.GetInstance().ShowErrorOnForm("Log-in failed: " + result, this);
@@ -175,7 +175,7 @@ internal class LoginForm : BusyForm
 
     private void OnSignUpClick(object sender, MouseEventArgs e)
     {
-        if (e.Button != MouseButtons.Left || !IsLocked())
+        if (e.Button != MouseButtons.Left || !IsInputOpen())
         {
             return;
         }
@@ -191,7 +191,7 @@ internal class LoginForm : BusyForm
 
     private void OnSavedAccountsClick(object sender, MouseEventArgs e)
     {
-        if (e.Button != MouseButtons.Left || !IsLocked())
+        if (e.Button != MouseButtons.Left || !IsInputOpen())
         {
             return;
         }

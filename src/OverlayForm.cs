@@ -63,8 +63,8 @@ internal class OverlayForm : BusyForm {
     }
 
     private void OverlayPanel_MouseClick(Object e, MouseEventArgs m) {
-        // Only a left click closes the form, and only while IsLocked() returns true.
-        if (m.Button != MouseButtons.Left || !this.IsLocked())
+        // Only a left click closes the form, and only while IsInputOpen() returns true.
+        if (m.Button != MouseButtons.Left || !this.IsInputOpen())
             return;
 
         this.Close();

@@ -111,10 +111,10 @@ internal class ThreadHost
             this.worker = null;
             return;
         }
-        // Unlocked before the worker starts; RunWork's finally locks it again. A stop requested
-        // for an earlier run does not end the wait for this one.
+        // Input is closed before the worker starts; RunWork's finally opens it again. A stop
+        // requested for an earlier run does not end the wait for this one.
         this.stopRequested = false;
-        this.host.SetLocked(false);
+        this.host.SetInputOpen(false);
         this.worker = new Thread(new ParameterizedThreadStart(this.RunWork));
         this.worker.Start();
         // Waits on a pool thread so the window's thread is never blocked.
@@ -141,7 +141,7 @@ internal class ThreadHost
             // disposing or disposed.
             if (!this.host.IsDisposing() && !this.host.Disposing && !this.host.IsDisposed)
             {
-                this.host.SetLocked(true);
+                this.host.SetInputOpen(true);
             }
         }
     }

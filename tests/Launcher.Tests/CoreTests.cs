@@ -14,14 +14,14 @@ public class CoreTests
     {
         using (var form = new BusyForm())
         {
-            bool lockedWhileRunning = true;
+            bool openWhileRunning = true;
             object[] seenArguments = null;
             bool done = false;
-            form.TryShowJob(host => { lockedWhileRunning = host.Host.IsLocked(); seenArguments = host.Arguments; }, new object[] { 7 }, () => done = true, 5, 500);
+            form.TryShowJob(host => { openWhileRunning = host.Host.IsInputOpen(); seenArguments = host.Arguments; }, new object[] { 7 }, () => done = true, 5, 500);
             TestSupport.PumpUntil(() => done);
-            Assert.False(lockedWhileRunning);
+            Assert.False(openWhileRunning);
             Assert.Equal(new object[] { 7 }, seenArguments);
-            Assert.True(form.IsLocked());
+            Assert.True(form.IsInputOpen());
         }
     }
 
@@ -33,7 +33,7 @@ public class CoreTests
             bool done = false;
             form.TryShowJob(host => { throw new InvalidOperationException(); }, null, () => done = true, 5, 500);
             TestSupport.PumpUntil(() => done);
-            Assert.True(form.IsLocked());
+            Assert.True(form.IsInputOpen());
         }
     }
 
