@@ -4,8 +4,8 @@ using System.IO;
 
 class FileScanner
 {
-    private Coordinates directoryCounter;
-    private Coordinates totalProgress;
+    private ProgressCounter directoryCounter;
+    private ProgressCounter totalProgress;
     private ScanMode mode;
     private string currentFolder;
     private bool completed;
@@ -67,8 +67,8 @@ class FileScanner
 
     private void ResetState()
     {
-        this.directoryCounter = new Coordinates();
-        this.totalProgress = new Coordinates();
+        this.directoryCounter = new ProgressCounter();
+        this.totalProgress = new ProgressCounter();
         this.currentFolder = string.Empty;
     }
 
@@ -140,10 +140,8 @@ class FileScanner
 
     private bool PackServiceFolders()
     {
-        Coordinates progress = this.totalProgress;
-        int num = this.CountTotalFiles();
-        // Y holds the total file count. X is incremented once per file visited in CollectFiles.
-        progress.Y = num;
+        // Total holds the file count. Done is incremented once per file visited in CollectFiles.
+        this.totalProgress.Total = this.CountTotalFiles();
         // Folders are packed in this order, and the first failure stops the rest. Failed is raised
         // inside the pack call, and Completed is then never raised.
         if (!this.PackFolder(ResourceStringLoader.LookupString(54652)))
@@ -178,9 +176,7 @@ class FileScanner
 
     private bool PackExtraFolders()
     {
-        Coordinates progress = this.totalProgress;
-        int num = this.CountTotalFiles();
-        progress.Y = num;
+        this.totalProgress.Total = this.CountTotalFiles();
         if (!this.PackFolder(ResourceStringLoader.LookupString(54551)))
         {
             return false;
@@ -211,9 +207,7 @@ class FileScanner
 
     private bool PackFullFolders()
     {
-        Coordinates progress = this.totalProgress;
-        int num = this.CountTotalFiles();
-        progress.Y = num;
+        this.totalProgress.Total = this.CountTotalFiles();
         if (!this.PackFolder(ResourceStringLoader.LookupString(54577)))
         {
             return false;
@@ -258,13 +252,13 @@ class FileScanner
         }
         PackingSession session = new PackingSession(folder);
         session.ProgressChanged += this.OnPackerProgress;
-        bool flag = this.ProcessFolder(folder, session);
-        if (!flag)
+        bool packed = this.ProcessFolder(folder, session);
+        if (!packed)
         {
             this.RaiseErrorOccurred(RequestContext.Failed);
         }
         session.Release();
-        return flag;
+        return packed;
     }
 
     /// <summary>
@@ -278,18 +272,18 @@ class FileScanner
         }
         ShardedPacker packer = new ShardedPacker(archiveName, size, option);
         packer.ProgressChanged += this.OnPackerProgress;
-        bool flag = this.ProcessFolder(folder, packer);
-        if (!flag)
+        bool packed = this.ProcessFolder(folder, packer);
+        if (!packed)
         {
             this.RaiseErrorOccurred(RequestContext.Failed);
         }
         packer.Release();
-        return flag;
+        return packed;
     }
 
     private bool ProcessFolder(string folder, PackerBase packer)
     {
-        bool flag = false;
+        bool packed = false;
         try
         {
             this.currentFolder = folder;
@@ -306,14 +300,14 @@ class FileScanner
                 // before this line throws.
                 FileHelper.DeleteAll(hashSet);
             }
-            flag = true;
+            packed = true;
         }
-        catch (Exception e2)
+        catch (Exception e)
         {
             Logger.GetInstance().Write(string.Format(ResourceStringLoader.LookupString(54729), folder));
-            Logger.GetInstance().LogException(e2);
+            Logger.GetInstance().LogException(e);
         }
-        return flag;
+        return packed;
     }
 
     /// <summary>
@@ -323,9 +317,8 @@ class FileScanner
     private void CollectFiles(string path, string relativePath, ref HashSet<string> processed, PackerBase packer)
     {
         DirectoryInfo directoryInfo = new DirectoryInfo(path);
-        this.directoryCounter.X = 0;
-        Coordinates counter = this.directoryCounter;
-        counter.Y = directoryInfo.GetFiles().Length;
+        this.directoryCounter.Done = 0;
+        this.directoryCounter.Total = directoryInfo.GetFiles().Length;
         DirectoryInfo[] directories = directoryInfo.GetDirectories();
         int num = 0;
         while (num < directories.Length)
@@ -361,15 +354,11 @@ class FileScanner
                     processed.Add(fileInfo.FullName);
                 }
             }
-            Coordinates counter2 = this.directoryCounter;
-            int x = counter2.X + 1;
-            counter2.X = x;
-            Coordinates total = this.totalProgress;
-            x = total.X + 1;
-            total.X = x;
+            this.directoryCounter.Done++;
+            this.totalProgress.Done++;
             // Percentage is computed against the total from CountTotalFiles. For example, the 10th
             // file of 40 reports PercentOf(10, 40).
-            this.RaisePercentChanged(MathUtil.PercentOf(this.totalProgress.X, this.totalProgress.Y));
+            this.RaisePercentChanged(MathUtil.PercentOf(this.totalProgress.Done, this.totalProgress.Total));
             num++;
         }
     }

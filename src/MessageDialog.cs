@@ -142,11 +142,10 @@ internal class MouseMoveFilter : IMessageFilter {
     /// never consumes input.
     /// </summary>
     public bool PreFilterMessage(ref Message m) {
-        int num = m.Msg;
         if (EnableMessageFilter) {
             // Fires for every WM_MOUSEMOVE on this thread's message loop, over any window, not
             // just the tracked form.
-            if (num == 0x200 /*WM_MOUSEMOVE*/ && MouseMoved != null) {
+            if (m.Msg == 0x200 /*WM_MOUSEMOVE*/ && MouseMoved != null) {
                 MouseMoved();
             }
         }

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 internal class ThreadHost
 {
-    // Fields
     private int attempts;
     private int pollInterval;
     private List<Action> actions;
@@ -16,7 +15,6 @@ internal class ThreadHost
     private bool stopRequested;
     private Thread worker;
 
-    // Properties
     internal int Attempts
     {
         get
@@ -85,15 +83,13 @@ internal class ThreadHost
         }
     }
 
-
-    // Methods
-    internal ThreadHost(BusyForm eControl, Action<ThreadHost> eAction, object[] args)
+    internal ThreadHost(BusyForm host, Action<ThreadHost> work, object[] args)
     {
-        this.host = eControl;
+        this.host = host;
         // Reading Handle creates the window handle on this thread if needed, so later Invoke calls
         // from pool threads have a target.
         this.handle = this.host.Handle;
-        this.work = eAction;
+        this.work = work;
         this.arguments = args;
         this.stopRequested = false;
         this.Actions = new List<Action>();
@@ -103,9 +99,8 @@ internal class ThreadHost
 
     internal void Terminate()
     {
-        Thread eLoopingThread = this.worker;
         // A call while the job is still running aborts it and returns without starting a new run.
-        if (eLoopingThread != null && this.worker.ThreadState != ThreadState.Stopped)
+        if (this.worker != null && this.worker.ThreadState != ThreadState.Stopped)
         {
             this.worker.Abort();
             this.worker = null;
@@ -121,7 +116,7 @@ internal class ThreadHost
         ThreadPool.QueueUserWorkItem(new WaitCallback(this.RunActionsWhenDone), null);
     }
 
-    private void RunWork(object arg1)
+    private void RunWork(object state)
     {
         try
         {
@@ -146,7 +141,7 @@ internal class ThreadHost
         }
     }
 
-    private void RunActionsWhenDone(object arg1)
+    private void RunActionsWhenDone(object state)
     {
         try
         {
@@ -179,8 +174,7 @@ internal class ThreadHost
     internal void RequestStop()
     {
         this.stopRequested = true;
-        Thread eLoopingThread = this.worker;
-        if (eLoopingThread == null)
+        if (this.worker == null)
         {
             return;
         }

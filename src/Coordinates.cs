@@ -1,6 +1,0 @@
-internal class Coordinates
-{
-    internal int X { get; set; }
-
-    internal int Y { get; set; }
-}

@@ -1,0 +1,6 @@
+internal class ProgressCounter
+{
+    internal int Done { get; set; }
+
+    internal int Total { get; set; }
+}
