@@ -8,17 +8,17 @@ internal class FrameRenderer
     private int frameCount;
     private int currentFrame;
 
-    internal static FrameRenderer Create(Image e)
+    internal static FrameRenderer Create(Image image)
     {
-        return new FrameRenderer(e);
+        return new FrameRenderer(image);
     }
 
-    private FrameRenderer(Image e)
+    private FrameRenderer(Image image)
     {
-        image = e;
+        this.image = image;
         // Starts at -1 so the first call advances to frame 0.
         currentFrame = -1;
-        frameDimension = new FrameDimension(e.FrameDimensionsList[0]);
+        frameDimension = new FrameDimension(image.FrameDimensionsList[0]);
         frameCount = image.GetFrameCount(frameDimension);
     }
 
@@ -34,12 +34,12 @@ internal class FrameRenderer
         image.SelectActiveFrame(frameDimension, currentFrame);
 
         // Each call returns a new bitmap, which the caller owns and disposes.
-        Bitmap e = new Bitmap(image.Width, image.Height);
-        using (Graphics graphics = Graphics.FromImage(e))
+        Bitmap frame = new Bitmap(image.Width, image.Height);
+        using (Graphics graphics = Graphics.FromImage(frame))
         {
-            graphics.FillRectangle(Brushes.Black, 0, 0, e.Width, e.Height);
+            graphics.FillRectangle(Brushes.Black, 0, 0, frame.Width, frame.Height);
             graphics.DrawImageUnscaled(image, 0, 0);
         }
-        return e;
+        return frame;
     }
 }

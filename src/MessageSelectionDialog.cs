@@ -33,10 +33,10 @@ class MessageSelectionDialog : OverlayForm
         {
             busyForm.EnsureOverlay().TrackForm(this);
         }
-        foreach (ObrotorDualButton obrotorDualButton in this.messageButtons)
+        foreach (ObrotorDualButton button in this.messageButtons)
         {
-            obrotorDualButton.MouseClick += new MouseEventHandler(this.OnMessageButtonClick);
-            obrotorDualButton.InnerButtonClicked += new Action<ObrotorDualButton, ObrotorButton, MouseEventArgs>(this.OnInnerButtonClicked);
+            button.MouseClick += new MouseEventHandler(this.OnMessageButtonClick);
+            button.InnerButtonClicked += new Action<ObrotorDualButton, ObrotorButton, MouseEventArgs>(this.OnInnerButtonClicked);
         }
         this.RefreshButtons();
     }
@@ -198,42 +198,41 @@ class MessageSelectionDialog : OverlayForm
         return this.selectedMessage;
     }
 
-    void OnInnerButtonClicked(ObrotorDualButton obrotorDualButton, ObrotorButton obrotorButton, MouseEventArgs mouseEventArgs)
+    void OnInnerButtonClicked(ObrotorDualButton button, ObrotorButton innerButton, MouseEventArgs e)
     {
-        if (mouseEventArgs.Button != MouseButtons.Left)
+        if (e.Button != MouseButtons.Left)
         {
             return;
         }
-        DataStore.GetInstance().Data().RemovePrimary(obrotorDualButton.Message);
+        DataStore.GetInstance().Data().RemovePrimary(button.Message);
         this.RefreshButtons();
     }
 
-    void OnMessageButtonClick(object obj, MouseEventArgs mouseEventArgs)
+    void OnMessageButtonClick(object sender, MouseEventArgs e)
     {
-        if (mouseEventArgs.Button != MouseButtons.Left)
+        if (e.Button != MouseButtons.Left)
         {
             return;
         }
-        ObrotorDualButton obrotorDualButton = (obj as ObrotorDualButton);
-        if (obrotorDualButton == null)
+        ObrotorDualButton button = sender as ObrotorDualButton;
+        if (button == null)
         {
             return;
         }
-        string message = obrotorDualButton.Message;
+        string message = button.Message;
         if (string.IsNullOrEmpty(message))
         {
             return;
         }
         this.selectedMessage = message;
-        base.DialogResult = DialogResult.OK;
-        base.Close();
+        this.DialogResult = DialogResult.OK;
+        this.Close();
     }
 
     void RefreshButtons()
     {
         ListStore listStore = DataStore.GetInstance().Data();
-        int i;
-        for (i = 0; i < 5; i++)
+        for (int i = 0; i < 5; i++)
         {
             string s = listStore.GetPrimaryAt(i);
             if (!string.IsNullOrEmpty(s))

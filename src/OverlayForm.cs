@@ -12,18 +12,18 @@ internal class OverlayForm : BusyForm {
         InitializeComponent();
     }
 
-    internal OverlayForm(BusyForm e) {
+    internal OverlayForm(BusyForm owner) {
         InitializeComponent();
 
-        this.Height = e.Height;
-        this.Width = e.Width;
-        this.Left = e.Left;
-        this.Top = e.Top;
+        this.Height = owner.Height;
+        this.Width = owner.Width;
+        this.Left = owner.Left;
+        this.Top = owner.Top;
 
-        if (e != null) {
-            // This form joins tracking only when e has no overlay yet.
-            if (!e.HasOverlay())
-                e.EnsureOverlay().TrackForm(this);
+        if (owner != null) {
+            // This form joins tracking only when the owner has no overlay yet.
+            if (!owner.HasOverlay())
+                owner.EnsureOverlay().TrackForm(this);
         }
 
         OverlayPanel.Paint += new PaintEventHandler(OverlayPanel_Paint);
@@ -62,18 +62,18 @@ internal class OverlayForm : BusyForm {
         base.Dispose(disposing);
     }
 
-    private void OverlayPanel_MouseClick(Object e, MouseEventArgs m) {
+    private void OverlayPanel_MouseClick(object sender, MouseEventArgs e) {
         // Only a left click closes the form, and only while IsInputOpen() returns true.
-        if (m.Button != MouseButtons.Left || !this.IsInputOpen())
+        if (e.Button != MouseButtons.Left || !this.IsInputOpen())
             return;
 
         this.Close();
     }
 
-    private void OverlayPanel_Paint(Object e, PaintEventArgs m) {
+    private void OverlayPanel_Paint(object sender, PaintEventArgs e) {
         // Alpha 100 of 255 paints black at about 39% opacity.
         using (var b = new SolidBrush(Color.FromArgb(100, 0, 0, 0))) {
-            m.Graphics.FillRectangle(b, 0, 0, this.Width, this.Height);
+            e.Graphics.FillRectangle(b, 0, 0, this.Width, this.Height);
         }
     }
 

@@ -14,7 +14,7 @@ class PackingSession : PackerBase
 
     /// <summary>
     /// Wraps one index file. Each operation first stores a resource-string description in
-    /// m_errorType, so LoadException can log which step was running when the library reported an
+    /// m_errorType, so LogLibraryError can log which step was running when the library reported an
     /// error.
     /// </summary>
     internal unsafe PackingSession(string indexPath)
@@ -30,31 +30,31 @@ class PackingSession : PackerBase
         Marshal.FreeHGlobal(indexPathPointer);
         // Both callbacks are kept in fields so the delegates stay reachable as long as this
         // session, because the wrapper may call back at any later point.
-        m_exeuctorType = new PackingWrapper.ProgressExecutor(OnProgress);
-        m_packingWrapper.SetProgressExecutor(m_exeuctorType);
-        m_exceptionType = new PackingWrapper.ExceptionInfo(LoadException);
-        m_packingWrapper.SetExceptionProcessor(m_exceptionType);
+        m_progressExecutor = new PackingWrapper.ProgressExecutor(OnProgress);
+        m_packingWrapper.SetProgressExecutor(m_progressExecutor);
+        m_exceptionProcessor = new PackingWrapper.ExceptionInfo(LogLibraryError);
+        m_packingWrapper.SetExceptionProcessor(m_exceptionProcessor);
     }
 
     /// <summary>
-    /// arg0 and arg1 go to MathUtil.PercentOf, and the result is reported together with this
+    /// part and total go to MathUtil.PercentOf, and the result is reported together with this
     /// session's index path.
     /// </summary>
-    private void OnProgress(int arg0, int arg1)
+    private void OnProgress(int part, int total)
     {
         if (ProgressChanged != null)
         {
-            ProgressChanged(new NamedValue(m_indexPath, MathUtil.PercentOf(arg0, arg1)));
+            ProgressChanged(new NamedValue(m_indexPath, MathUtil.PercentOf(part, total)));
         }
     }
 
     /// <summary>
     /// Logs the index path and the last recorded step first, then the library's own message.
     /// </summary>
-    private void LoadException(string obj)
+    private void LogLibraryError(string message)
     {
         Logger.GetInstance().LogError(string.Format(ResourceStringLoader.LookupString(53789), m_indexPath, m_errorType));
-        Logger.GetInstance().LogError(obj);
+        Logger.GetInstance().LogError(message);
     }
 
     internal IndexKind GetIndexType()
@@ -123,20 +123,20 @@ class PackingSession : PackerBase
     /// <summary>
     /// Both paths are passed as ANSI strings. The return value is the library's success flag.
     /// </summary>
-    internal static unsafe bool DecompressGzipToFile(string zipFilePath, string outPutFile)
+    internal static unsafe bool DecompressGzipToFile(string zipFilePath, string outputFile)
     {
         IntPtr nptr1 = Marshal.StringToHGlobalAnsi(zipFilePath);
-        IntPtr nptr2 = Marshal.StringToHGlobalAnsi(outPutFile);
+        IntPtr nptr2 = Marshal.StringToHGlobalAnsi(outputFile);
         bool result = PackingWrapper.DecompressByGzipToFile((sbyte*)nptr1.ToPointer(), (sbyte*)nptr2.ToPointer());
         Marshal.FreeHGlobal(nptr1);
         Marshal.FreeHGlobal(nptr2);
         return result;
     }
 
-    internal static unsafe bool DecompressBrotliToFile(string zipFilePath, string outPutFile)
+    internal static unsafe bool DecompressBrotliToFile(string zipFilePath, string outputFile)
     {
         IntPtr nptr1 = Marshal.StringToHGlobalAnsi(zipFilePath);
-        IntPtr nptr2 = Marshal.StringToHGlobalAnsi(outPutFile);
+        IntPtr nptr2 = Marshal.StringToHGlobalAnsi(outputFile);
         bool result = PackingWrapper.DecompressByBrotliToFile((sbyte*)nptr1.ToPointer(), (sbyte*)nptr2.ToPointer());
         Marshal.FreeHGlobal(nptr1);
         Marshal.FreeHGlobal(nptr2);
@@ -147,6 +147,6 @@ class PackingSession : PackerBase
     private string m_errorType;
     private PackingWrapper m_packingWrapper;
 
-    private PackingWrapper.ExceptionInfo m_exceptionType;
-    private PackingWrapper.ProgressExecutor m_exeuctorType;
+    private PackingWrapper.ExceptionInfo m_exceptionProcessor;
+    private PackingWrapper.ProgressExecutor m_progressExecutor;
 }

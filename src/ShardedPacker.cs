@@ -16,7 +16,7 @@ class ShardedPacker : PackerBase
         m_indexCount = indexCount;
         m_IndexList = new List<SessionEntry>(m_indexCount);
 
-        // Shards are added first so a list position equals the value from getCurrentIndex. The
+        // Shards are added first so a list position equals the value from GetShardIndex. The
         // extra index, if built, sits at position m_indexCount.
         for (int i = 0; i < m_indexCount; ++i)
         {
@@ -31,15 +31,15 @@ class ShardedPacker : PackerBase
 
     private void CreateIndex(string index)
     {
-        PackingSession wrapper = new PackingSession(index);
+        PackingSession session = new PackingSession(index);
 
-        wrapper.ProgressChanged += IndexExexecutor;
-        var proxy = new SessionEntry(wrapper, false);
+        session.ProgressChanged += OnIndexProgress;
+        var entry = new SessionEntry(session, false);
 
-        m_IndexList.Add(proxy);
+        m_IndexList.Add(entry);
     }
 
-    private void IndexExexecutor(NamedValue obj)
+    private void OnIndexProgress(NamedValue obj)
     {
         if (ProgressChanged != null)
         {
@@ -66,7 +66,7 @@ class ShardedPacker : PackerBase
     /// is 97 + 98 = 195, which with 4 shards gives 3. An empty string maps to 0, and a count of
     /// zero throws DivideByZeroException.
     /// </summary>
-    private int getCurrentIndex(string path)
+    private int GetShardIndex(string path)
     {
         // 从最末位开始
         int nameLength = path.Length - 1;
@@ -103,13 +103,13 @@ class ShardedPacker : PackerBase
     /// <returns></returns>
     internal override bool AddFile(string path)
     {
-        int index = getCurrentIndex(path);
+        int index = GetShardIndex(path);
         return m_IndexList[index].Session.AddFile(path);
     }
 
     internal override bool AddFile(string filePath, string entryName)
     {
-        int index = getCurrentIndex(entryName);
+        int index = GetShardIndex(entryName);
         return m_IndexList[index].Session.AddFile(filePath, entryName);
     }
 
@@ -119,14 +119,14 @@ class ShardedPacker : PackerBase
     /// <param name="path"></param>
     internal override bool RemoveFile(string path)
     {
-        int index = getCurrentIndex(path);
-        var returnValule = m_IndexList[index].Session.RemoveFile(path);
+        int index = GetShardIndex(path);
+        var result = m_IndexList[index].Session.RemoveFile(path);
         if (HasOverflow())
         {
             // Removal is also tried on the extra index, and success from either counts.
-            returnValule |= m_IndexList[m_indexCount].Session.RemoveFile(path);
+            result |= m_IndexList[m_indexCount].Session.RemoveFile(path);
         }
-        return returnValule;
+        return result;
     }
 
     internal override bool WriteIndex()
