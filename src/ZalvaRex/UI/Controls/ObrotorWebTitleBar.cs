@@ -45,8 +45,7 @@ namespace ZalvaRex.UI.Controls
                 {
                     // The control takes ownership of the bitmap. The previous one is disposed on
                     // replacement, so a caller must not keep using the old instance.
-                    bool flag = this.iconImage != null && this.iconImage != value;
-                    if (flag)
+                    if (this.iconImage != null && this.iconImage != value)
                     {
                         this.iconImage.Dispose();
                     }
@@ -69,8 +68,7 @@ namespace ZalvaRex.UI.Controls
             {
                 try
                 {
-                    bool flag = this.baseImage != null && this.baseImage != value;
-                    if (flag)
+                    if (this.baseImage != null && this.baseImage != value)
                     {
                         this.baseImage.Dispose();
                     }
@@ -196,9 +194,8 @@ namespace ZalvaRex.UI.Controls
             get
             {
                 // Returns null instead of throwing when the button has not been created.
-                bool flag = this.closeButton != null;
                 Bitmap result;
-                if (flag)
+                if (this.closeButton != null)
                 {
                     result = this.closeButton.BaseImage;
                 }
@@ -210,8 +207,7 @@ namespace ZalvaRex.UI.Controls
             }
             set
             {
-                bool flag = this.closeButton == null;
-                if (!flag)
+                if (this.closeButton != null)
                 {
                     this.closeButton.BaseImage = value;
                 }
@@ -222,9 +218,8 @@ namespace ZalvaRex.UI.Controls
         {
             get
             {
-                bool flag = this.closeButton != null;
                 Bitmap result;
-                if (flag)
+                if (this.closeButton != null)
                 {
                     result = this.closeButton.HoverImage;
                 }
@@ -236,8 +231,7 @@ namespace ZalvaRex.UI.Controls
             }
             set
             {
-                bool flag = this.closeButton == null;
-                if (!flag)
+                if (this.closeButton != null)
                 {
                     this.closeButton.HoverImage = value;
                 }
@@ -248,9 +242,8 @@ namespace ZalvaRex.UI.Controls
         {
             get
             {
-                bool flag = this.minButton != null;
                 Bitmap result;
-                if (flag)
+                if (this.minButton != null)
                 {
                     result = this.minButton.BaseImage;
                 }
@@ -262,8 +255,7 @@ namespace ZalvaRex.UI.Controls
             }
             set
             {
-                bool flag = this.minButton == null;
-                if (!flag)
+                if (this.minButton != null)
                 {
                     this.minButton.BaseImage = value;
                 }
@@ -274,9 +266,8 @@ namespace ZalvaRex.UI.Controls
         {
             get
             {
-                bool flag = this.minButton != null;
                 Bitmap result;
-                if (flag)
+                if (this.minButton != null)
                 {
                     result = this.minButton.HoverImage;
                 }
@@ -288,8 +279,7 @@ namespace ZalvaRex.UI.Controls
             }
             set
             {
-                bool flag = this.minButton == null;
-                if (!flag)
+                if (this.minButton != null)
                 {
                     this.minButton.HoverImage = value;
                 }
@@ -300,9 +290,8 @@ namespace ZalvaRex.UI.Controls
         {
             get
             {
-                bool flag = this.homeButton != null;
                 Bitmap result;
-                if (flag)
+                if (this.homeButton != null)
                 {
                     result = this.homeButton.BaseImage;
                 }
@@ -314,8 +303,7 @@ namespace ZalvaRex.UI.Controls
             }
             set
             {
-                bool flag = this.homeButton == null;
-                if (!flag)
+                if (this.homeButton != null)
                 {
                     this.homeButton.BaseImage = value;
                 }
@@ -326,9 +314,8 @@ namespace ZalvaRex.UI.Controls
         {
             get
             {
-                bool flag = this.homeButton != null;
                 Bitmap result;
-                if (flag)
+                if (this.homeButton != null)
                 {
                     result = this.homeButton.HoverImage;
                 }
@@ -340,8 +327,7 @@ namespace ZalvaRex.UI.Controls
             }
             set
             {
-                bool flag = this.homeButton == null;
-                if (!flag)
+                if (this.homeButton != null)
                 {
                     this.homeButton.HoverImage = value;
                 }
@@ -473,13 +459,11 @@ namespace ZalvaRex.UI.Controls
         /// </summary>
         private void OnTitleBarPaint(object sender, PaintEventArgs e)
         {
-            bool flag = this.baseImage != null;
-            if (flag)
+            if (this.baseImage != null)
             {
                 e.Graphics.DrawImage(this.baseImage, 0, 0, this.baseImage.Width, this.baseImage.Height);
             }
-            flag = (this.iconImage != null);
-            if (flag)
+            if (this.iconImage != null)
             {
                 e.Graphics.DrawImage(this.iconImage, this.iconLocation.X, this.iconLocation.Y, this.iconImage.Width, this.iconImage.Height);
             }
@@ -525,11 +509,9 @@ namespace ZalvaRex.UI.Controls
         /// </summary>
         private void CloseButton_MouseClick(object sender, MouseEventArgs e)
         {
-            bool flag = e.Button == MouseButtons.Left;
-            if (flag)
+            if (e.Button == MouseButtons.Left)
             {
-                flag = (this.on_close_click != null);
-                if (flag)
+                if (this.on_close_click != null)
                 {
                     base.Invoke(this.on_close_click, new object[]
                     {
@@ -542,11 +524,9 @@ namespace ZalvaRex.UI.Controls
 
         private void MinButton_MouseClick(object sender, MouseEventArgs e)
         {
-            bool flag = e.Button == MouseButtons.Left;
-            if (flag)
+            if (e.Button == MouseButtons.Left)
             {
-                flag = (this.on_min_click != null);
-                if (flag)
+                if (this.on_min_click != null)
                 {
                     base.Invoke(this.on_min_click, new object[]
                     {
@@ -559,11 +539,9 @@ namespace ZalvaRex.UI.Controls
 
         private void HomeButton_MouseClick(object sender, MouseEventArgs e)
         {
-            bool flag = e.Button == MouseButtons.Left;
-            if (flag)
+            if (e.Button == MouseButtons.Left)
             {
-                flag = (this.on_home_click != null);
-                if (flag)
+                if (this.on_home_click != null)
                 {
                     base.Invoke(this.on_home_click, new object[]
                     {

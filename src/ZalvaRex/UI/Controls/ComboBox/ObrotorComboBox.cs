@@ -323,17 +323,14 @@ namespace ZalvaRex.UI.Controls.ComboBox
 						stringFormat.LineAlignment = StringAlignment.Center;
 						// Text starts 4 pixels in; with centred line alignment, y at half the
 						// height centres it vertically.
-						int num = 4;
-						clientRectangle = this.ClientRectangle;
-						int num2 = clientRectangle.Height / 2;
-						e.Graphics.DrawString(selected_data, this.Font, brush, (float)num, (float)num2, stringFormat);
+						e.Graphics.DrawString(selected_data, this.Font, brush, 4, this.ClientRectangle.Height / 2, stringFormat);
 						stringFormat.Dispose();
 					}
 					finally
 					{
 						if (brush != null)
 						{
-							((IDisposable)brush).Dispose();
+							brush.Dispose();
 						}
 					}
 				}
@@ -350,9 +347,8 @@ namespace ZalvaRex.UI.Controls.ComboBox
 					{
 						// Without a disabled image, the first arrow frame is drawn whatever frame
 						// the animation had reached.
-						int num3 = 0;
 						Rectangle dstRect = new Rectangle(ArrowLeft, ArrowTop, _ArrowSliceWidth, ArrowImage.Height);
-						Rectangle srcRect = new Rectangle(num3, 0, _ArrowSliceWidth, ArrowImage.Height);
+						Rectangle srcRect = new Rectangle(0, 0, _ArrowSliceWidth, ArrowImage.Height);
 						e.Graphics.DrawImage(ArrowImage, dstRect, srcRect, GraphicsUnit.Pixel);
 					}
 				}
@@ -363,9 +359,8 @@ namespace ZalvaRex.UI.Controls.ComboBox
 				{
 					// Source x picks a frame from the horizontal sprite strip: frame 2 with a
 					// slice width of 9 starts at x = 18.
-					int num4 = ArrowFrameIndex * _ArrowSliceWidth;
 					Rectangle dstRect2 = new Rectangle(ArrowLeft, ArrowTop, _ArrowSliceWidth, ArrowImage.Height);
-					Rectangle srcRect2 = new Rectangle(num4, 0, _ArrowSliceWidth, ArrowImage.Height);
+					Rectangle srcRect2 = new Rectangle(ArrowFrameIndex * _ArrowSliceWidth, 0, _ArrowSliceWidth, ArrowImage.Height);
 					e.Graphics.DrawImage(ArrowImage, dstRect2, srcRect2, GraphicsUnit.Pixel);
 				}
 			}
@@ -376,8 +371,7 @@ namespace ZalvaRex.UI.Controls.ComboBox
 			{
 				return;
 			}
-			bool flag = base.IsToggleEnabled();
-			if (!flag)
+			if (!base.IsToggleEnabled())
 			{
 				return;
 			}
