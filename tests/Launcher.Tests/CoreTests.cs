@@ -118,6 +118,87 @@ public class CoreTests
         }
     }
 
+    [Fact]
+    public void TheComboBoxPopUpStaysOpenAfterAModalBoxWasClosedOverTheModallyShownForm()
+    {
+        using (var dialog = new BusyForm())
+        using (var closer = new DialogCloser())
+        {
+            var combo = new ObrotorComboBox();
+            combo.Size = new Size(100, 30);
+            dialog.Controls.Add(combo);
+            combo.AddItem("first");
+            Exception failure = null;
+            // Posted from Shown, so that it runs once the dialog's modal loop has begun.
+            dialog.Shown += (sender, e) => dialog.BeginInvoke(new Action(() =>
+            {
+                IntPtr display = XOpenDisplay(IntPtr.Zero);
+                try
+                {
+                    ProcessRegistry.GetInstance().ShowErrorOnForm("error text", dialog);
+                    XSelectInput(display, XDefaultRootWindow(display), (IntPtr)SubstructureNotifyMask);
+                    XSync(display, false);
+                    TestSupport.Click(combo);
+                    ComboDropDown dropDown = Application.OpenForms.OfType<ComboDropDown>().Single();
+                    ActAsWindowManager(display, 1000);
+                    Assert.False(dropDown.IsDisposed);
+                    Assert.Same(dropDown, Form.ActiveForm);
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+                XCloseDisplay(display);
+                SetActiveWindow(IntPtr.Zero);
+                dialog.Close();
+            }));
+            dialog.ShowDialog();
+            Assert.Null(failure);
+        }
+    }
+
+    private const int SubstructureNotifyMask = 1 << 19;
+
+    private const int ClientMessage = 33;
+
+    [DllImport("libX11.so.6")]
+    private static extern int XSelectInput(IntPtr display, IntPtr window, IntPtr eventMask);
+
+    [DllImport("libX11.so.6")]
+    private static extern int XSync(IntPtr display, bool discard);
+
+    [DllImport("libX11.so.6")]
+    private static extern int XPending(IntPtr display);
+
+    [DllImport("libX11.so.6")]
+    private static extern int XNextEvent(IntPtr display, IntPtr xevent);
+
+    /// <summary>
+    /// Pumps the program's messages for a while and, as a window manager does, activates each
+    /// window that the program asks to activate (a _NET_ACTIVE_WINDOW client message to the root).
+    /// </summary>
+    private static void ActAsWindowManager(IntPtr display, int milliseconds)
+    {
+        IntPtr activeWindow = XInternAtom(display, "_NET_ACTIVE_WINDOW", false);
+        IntPtr xevent = Marshal.AllocHGlobal(192);
+        DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+        while (DateTime.Now < end)
+        {
+            Application.DoEvents();
+            while (XPending(display) > 0)
+            {
+                XNextEvent(display, xevent);
+                // XClientMessageEvent: type at 0, window at 32 and message_type at 40 on 64 bits.
+                if (Marshal.ReadInt32(xevent) == ClientMessage && Marshal.ReadIntPtr(xevent, 40) == activeWindow)
+                {
+                    SetActiveWindow(Marshal.ReadIntPtr(xevent, 32));
+                }
+            }
+            System.Threading.Thread.Sleep(10);
+        }
+        Marshal.FreeHGlobal(xevent);
+    }
+
     [DllImport("libX11.so.6")]
     private static extern IntPtr XOpenDisplay(IntPtr name);
 

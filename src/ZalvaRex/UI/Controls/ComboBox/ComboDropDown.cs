@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace ZalvaRex.UI.Controls.ComboBox
@@ -29,6 +30,10 @@ namespace ZalvaRex.UI.Controls.ComboBox
             DoubleBuffered = true;
             BackColor = combo.LineColor;
             Owner = owner;
+            // Mono's X11 driver hands activation back to the top modal form when the newly active
+            // form has the same ApplicationContext. A modal box shown and closed over the owner
+            // leaves the owner with none, as this pop-up has, so the pop-up takes its own.
+            typeof(Form).GetField("context", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(this, new ApplicationContext());
             ClientSize = new Size(combo.Width + 2 * combo.LineHeight, combo.LineHeight);
             showTimer = new Timer();
             showTimer.Interval = Math.Max(combo.ItemShownInterval, 1);
